@@ -1,0 +1,201 @@
+using System;
+using System.IO;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using SQLite;
+using ruff.shared.Models;
+using ruff.shared.ViewModels;
+using ruff.Models;
+
+namespace ruff.Classes
+{
+	public abstract class LocalDatabaseHelper : ObservableObject
+	{
+		protected SQLiteConnection _db;
+		
+		public bool _dbExists = false;
+		
+		protected int _stashedCount = 0;
+		
+	    public LocalDatabaseHelper ()
+	    {
+		    // The table check runs once per instance, so every query after construction can assume
+		    // the table exists.
+		    createDb ();
+	    }
+	    /// <summary>
+	    /// Each read opens a new connection to the same file; callers that do not dispose it leave
+	    /// it open.
+	    /// </summary>
+	    protected static SQLiteConnection _dbConnection {
+		    get {
+			    const string sqliteFilename = "drafts.sqlite";
+			    string dir = "";
+			    dir = Environment.GetFolderPath (Environment.SpecialFolder.Personal);
+			    string dbPath = System.IO.Path.Combine (dir, sqliteFilename);
+			    return new SQLiteConnection (dbPath);
+		    }
+	    }
+	    public void createDb ()
+	    {
+			try {
+				using (_db = _dbConnection) {
+						string sql = @"SELECT name FROM sqlite_master WHERE type='table' AND name='Draft'";
+					// This check opens a second connection that is never disposed.
+					string existsTable = _dbConnection.ExecuteScalar <string> (sql);
+		    	// A null result means no table named Draft exists yet.
+		    	if (existsTable == null)
+				    _db.CreateTable<Draft>();
+				    
+					_dbExists = true;
+				}
+			} catch (Exception e) {
+				// Failures are collected in the view model's error text rather than thrown.
+				ViewModel.Instance ()._error += "LocalDatabaseHelper Exception!" + Environment.NewLine + e.ToString () + Environment.NewLine + Environment.NewLine;
+			}
+	    }
+	    
+	    public void insert (string content)
+	    {
+			Draft record = new Draft();
+			record.Date = System.DateTime.Now;
+			record.Content = content;
+			
+			using (_db = _dbConnection) {
+			    _db.Insert(record);
+			}
+	    }
+	    
+	    public void delete (Draft record)
+	    {
+			using (_db = _dbConnection) {
+			    _db.Delete (record);
+			}
+	    }
+	    
+	    public Draft select ()
+	    {
+		    SQLiteConnection _db = _dbConnection;
+		    TableQuery<Draft> Drafts = _db.Table<Draft> ();
+		    // First() throws when every draft is stashed or the table is empty.
+		    return (from b in Drafts where b.Stashed == false orderby b.Date descending select b).Select(draft => draft).First ();
+	    }
+	    
+	    public Draft select (int index)
+	    {
+		    SQLiteConnection _db = _dbConnection;
+		    TableQuery<Draft> Drafts = _db.Table<Draft> ();
+		    // Single() throws when no draft, or more than one, has this id.
+		    return Drafts.Where(b => b.Id == index).Select(draft => draft).Single();
+	    }
+	    
+	    public List<Draft> selectAll ()
+	    {
+		    SQLiteConnection _db = _dbConnection;
+		    TableQuery<Draft> Drafts = _db.Table<Draft> ();
+		    List<Draft> _Drafts = (from a in Drafts orderby a.Date descending select a).Select(draft => draft).ToList ();
+		    
+		    return _Drafts;
+	    }
+	    
+	    public List<Draft> selectStashed ()
+	    {
+			try {
+				SQLiteConnection _db = _dbConnection;
+				TableQuery<Draft> Drafts = _db.Table<Draft> ();
+				List<Draft> _Drafts = (from a in Drafts where a.Stashed == true
+							orderby a.Date descending select a).Select(draft => draft).ToList ();
+					    
+				_stashedCount = _Drafts.Count;
+				
+				try {
+					foreach (var _draft in _Drafts) {
+						if (_draft.Content.Length == 0) {
+							_draft._preview = "";
+						} else if (_draft.Content.Length < 240) {
+							// Drafts under 240 characters lose their last character in the
+							// preview; longer ones are cut to 239.
+							_draft._preview = _draft.Content.Substring (0, _draft.Content.Length - 1);
+						} else {
+							_draft._preview = _draft.Content.Substring (0, 239);
+						}
+						
+						_draft._preview = ruff.shared.Classes.Helper_String.RemoveLineBreaksTrailingSpaces (_draft._preview);
+						
+					    var now = DateTime.Now.Date;
+					    var diff = now.Subtract (_draft.Date.Date);
+					    double days = diff.Days;
+					    
+					    if (days <= 7) {
+						    switch (Convert.ToInt32 (days)) {
+							    case 0:
+								    _draft._date = "Today";
+								break;
+							    case 1:
+								    _draft._date = "Yesterday";
+								break;
+							    default:
+									    _draft._date = _draft.Date.ToString ("dddd").Substring (0, 3);;
+								break;
+						    }
+					    } else {
+						    _draft._date = _draft.Date.ToString ("MMMM dd");
+					    }
+					    
+						// The time is formatted here as lowercase hours and minutes.
+						_draft._time += _draft.Date.ToString ("h:mm tt").ToLower ();
+					}
+				} catch (Exception e) {
+				}
+				
+				return _Drafts;
+			} catch (Exception e) {
+				return null;
+			}
+	    }
+	    
+	    public async void unstash ()
+	    {
+		    try {
+			    using (_db = _dbConnection) {
+				    // The current draft is deleted, then after the reload and delay the new
+				    // current draft is marked unstashed, so the order of these steps matters.
+				    _db.Delete (ViewModel.Instance ().DraftHandler().Current ());
+			    }
+			    
+			    ViewModel.Instance ().reloadDb ();
+			    
+			    // The delay gives the reload time to change the current draft before it is read
+			    // again.
+			    await Task.Delay (100);
+			    
+			    using (_db = _dbConnection) {
+				    Draft current = ViewModel.Instance ().DraftHandler().Current ();
+				    
+				    current.Stashed = false;
+						
+				    _db.Update (current);
+			    }
+			    
+			    ViewModel.Instance ().reloadDb ();
+		    } catch (Exception exception) {
+		    }
+	    }
+	    
+	    public abstract void stash ();
+	    
+	    public abstract void update ();
+	    
+	    public SQLiteConnection get_db () {
+		    return _dbConnection;
+	    }
+	    
+	    /// <summary>
+	    /// Holds the count from the last selectStashed() call, not a fresh query.
+	    /// </summary>
+	    public int NumStashed () {
+		    return _stashedCount;
+	    }
+    }
+}

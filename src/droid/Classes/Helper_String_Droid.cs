@@ -1,0 +1,132 @@
+using Android.Content;
+using Android.Text;
+using Android.Text.Style;
+using Android.Widget;
+using AndroidX.Core.Content.Resources;
+using AndroidX.AppCompat.Widget;
+using Java.Lang;
+using System.Text;
+
+namespace ruff.droid.Classes
+{
+    public class Helper_String_Droid
+    {
+        /// <summary>
+        /// Rebuilds the whole text with the string inserted at the selection start, then puts the
+        /// caret right after it. Replacing Text drops any spans and fires the text watchers as a
+        /// full replacement.
+        /// </summary>
+        public static void InsertToCurrentPosition(Android.Widget.EditText textarea, string insertStr)
+        {
+            string textInTextarea = textarea.Text.ToString();
+            int pos = textarea.SelectionStart;
+            System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder(textInTextarea);
+            stringBuilder.Insert(pos, insertStr);
+
+            textarea.Text = stringBuilder.ToString();
+            // The caret ends at pos plus the inserted length. For example, inserting "ab" at 5
+            // puts it at 7.
+            textarea.SetSelection(pos + insertStr.Length);
+        }
+
+        public static void InsertToCurrentPosition(Android.Widget.EditText textarea, string insertStr, string insertSpan)
+        {
+            int pos = textarea.SelectionStart;
+
+            SpannableStringBuilder sp = new SpannableStringBuilder(Android.Text.Html.FromHtml(insertSpan));
+            // The HTML is inserted into the editable as a spanned text, so it keeps its styling.
+            // insertStr is not used here.
+            textarea.EditableText.Insert(textarea.SelectionStart, sp);
+            textarea.SetSelection(textarea.SelectionStart);
+
+        }
+
+        public static string GetLanguage()
+        {
+            string currentLanguage = "en";
+
+
+            try
+            {
+                // Any failure falls back to "en".
+                currentLanguage = Java.Util.Locale.Default.Language.ToLower();
+            }
+            catch (Java.Lang.Exception)
+            {
+                currentLanguage = "en";
+            }
+
+            return currentLanguage;
+        }
+
+        public static bool IsLanguageCyrillic()
+        {
+            string currentLanguage = GetLanguage();
+
+            // These language codes count as Cyrillic here, "hr" included.
+            if (currentLanguage == "ru" || currentLanguage == "bg" || currentLanguage == "sr" || currentLanguage == "uk" || currentLanguage == "hr")
+            {
+                return true;
+            }
+
+            return false;
+        }
+
+
+        /// <summary>
+        /// Counts the pieces split by single spaces, after treating newlines as spaces. Empty
+        /// pieces and single non-letter characters are not counted.
+        /// </summary>
+        public static int GetNumWords(string content)
+        {
+            // For Chinese the count starts from characters, not pieces. For example, "ab cd" gives
+            // 5 - 0 - 2 = 3.
+            if (GetLanguage() == "zh")
+            {
+                string s1 = content.Replace("\n", " ");
+                string[] words = s1.Split(" ");
+
+                int num = content.Length;
+                for (int i = 0; i < words.Length; i++)
+                {
+                    string word = words[i];
+                    if (word == " " || word == "" || (word.Length == 1 && !Character.IsLetter(word[0])))
+                    {
+                        num--;
+                    }
+                }
+                if (num < 0)
+                {
+                    num = 0;
+                }
+
+                // The clamp at zero runs before the subtraction, so this result can still be
+                // negative.
+                return (num - words.Length);
+
+            }
+            else
+            {
+                string s1 = content.Replace("\n", " ");
+                string[] words = s1.Split(" ");
+
+                int num = words.Length;
+                for (int i = 0; i < words.Length; i++)
+                {
+                    string word = words[i];
+                    if (word == " " || word == "" || (word.Length == 1 && !Character.IsLetter(word[0])))
+                    {
+                        num--;
+                    }
+                }
+                if (num < 0)
+                {
+                    num = 0;
+                }
+
+                return num;
+            }
+
+        }
+    }
+}
