@@ -1269,6 +1269,13 @@ namespace ruff
 				}
 			};
 
+            // A tap toggles the checkbox at the caret and lights the toolbar's style buttons.
+            _textarea.Click += (a, b) =>
+            {
+                ToggleCheckbox();
+                ViewModel_Toolbar_Droid.Toolbar()?.UpdateAlpha();
+            };
+
             // The undo/redo helper must attach after the text watchers above.
             _history = new TextViewUndoRedo(_textarea);
 
@@ -1744,6 +1751,7 @@ namespace ruff
 
         public void SetLastAction(string action)
         {
+            Activity_Main.Instance()._lastAction = action;
         }
 
         /// <summary>

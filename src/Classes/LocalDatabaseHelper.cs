@@ -159,19 +159,14 @@ namespace ruff.Classes
 	    {
 		    try {
 			    using (_db = _dbConnection) {
-				    // The current draft is deleted, then after the reload and delay the new
-				    // current draft is marked unstashed, so the order of these steps matters.
+				    // The fresh draft is deleted, then the newest stashed draft (the one just
+				    // stashed) is marked unstashed and reloaded as the current draft. No reload
+				    // runs in between: with every remaining draft stashed, select() would throw.
 				    _db.Delete (ViewModel.Instance ().DraftHandler().Current ());
 			    }
 			    
-			    ViewModel.Instance ().reloadDb ();
-			    
-			    // The delay gives the reload time to change the current draft before it is read
-			    // again.
-			    await Task.Delay (100);
-			    
 			    using (_db = _dbConnection) {
-				    Draft current = ViewModel.Instance ().DraftHandler().Current ();
+				    Draft current = (from b in _db.Table<Draft> () where b.Stashed == true orderby b.Date descending select b).First ();
 				    
 				    current.Stashed = false;
 						

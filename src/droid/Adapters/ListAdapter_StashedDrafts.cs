@@ -18,8 +18,6 @@ using AndroidX.AppCompat.Widget;
 using AndroidX.Core.Content;
 using AndroidX.Core.Content.Resources;
 
-using ruff.Base.Classes;
-using ruff.Base.Models;
 using static Android.Widget.PopupMenu;
 using ruff.droid.Classes;
 using ruff.droid.Strings;
