@@ -14,6 +14,7 @@ using ruff.droid.Adapters;
 using ruff.droid.Classes;
 using ruff.droid.Models;
 using ruff.droid.ViewModels;
+using ruff.Droid.Classes;
 using ruff.ViewModels;
 using ruff.Widgets;
 

@@ -57,10 +57,10 @@ static class Program
         switch (cmd)
         {
             case "tap":
-                Device.Looper.Run(() => Find(arg).PerformClick());
+                Device.Looper.Run(() => Device.Tap(Find(arg)));
                 break;
             case "longtap":
-                Device.Looper.Run(() => Find(arg).PerformLongClick());
+                Device.Looper.Run(() => Device.LongTap(Find(arg)));
                 break;
             case "type":
                 foreach (char c in arg.Replace("\\n", "\n"))
@@ -89,14 +89,14 @@ static class Program
                 Device.Looper.Run(() => Device.SetKeyboard(arg == "up"));
                 break;
             case "panel":
-                var state = (Com.Sothree.Slidinguppanel.SlidingUpPanelLayout.PanelState)Enum.Parse(typeof(Com.Sothree.Slidinguppanel.SlidingUpPanelLayout.PanelState), arg, true);
-                Device.Looper.Run(() => ruff.Activity_Main.Instance().Content().SlidingPanel().SetPanelState(state));
+                var state = Com.Sothree.Slidinguppanel.SlidingUpPanelLayout.PanelState.ValueOf(arg.ToUpperInvariant());
+                Device.Looper.Run(() => Device.DragPanel(ruff.Activity_Main.Instance().Content().SlidingPanel(), state));
                 break;
             case "page":
                 Device.Looper.Run(() => Device.Swipe(ruff.Activity_Main.Instance().ViewPager(), int.Parse(arg)));
                 break;
             case "clip":
-                Device.Looper.Run(() => Device.Clipboard = arg);
+                Device.Looper.Run(() => Device.ClipboardText = arg);
                 break;
             case "back":
                 Device.Looper.Run(() => Device.Back());
@@ -156,7 +156,12 @@ static class Program
         var lines = new List<string> { "[" + Device.CurrentActivity.GetType().Name + "]" };
         lines.AddRange(Device.Describe(Device.CurrentActivity.Window.DecorView));
         if (Device.Dialog != null) lines.AddRange(Device.Describe(Device.Dialog).Select(l => "dialog: " + l));
-        if (Device.Popup != null) lines.AddRange(Device.DescribeMenu(Device.Popup.Menu).Select(l => "popup: " + l));
+        if (Device.Popup != null)
+            for (int i = 0; i < Device.Popup.Menu.Size(); i++)
+            {
+                var item = Device.Popup.Menu.GetItem(i);
+                lines.Add("popup: " + ResourceMap.Name(item.ItemId).name + " \"" + item.TitleFormatted + "\"");
+            }
         return lines;
     }
 }

@@ -16,6 +16,7 @@ namespace Stubs
             DataFolder = Path.GetFullPath(dataFolder);
             Directory.CreateDirectory(DataFolder);
             Environment.SetEnvironmentVariable("HOME", DataFolder);
+            Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", DataFolder); // .NET's Personal is the XDG documents folder
             Looper ??= new MainLooper();
         }
     }

@@ -17,6 +17,8 @@ namespace Java.Lang
         int Length();
         ICharSequence SubSequenceFormatted(int start, int end);
         string ToString();
+        /// <summary>The characters [start, end) as a string (reachable without importing Java.Lang, as on a device).</summary>
+        string SubSequence(int start, int end) => ToString().Substring(start, end - start);
     }
 
     public static class ICharSequenceExtensions

@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Essentials: Preferences (on the device's shared preferences, the file Essentials uses),
+// Stand-in for Xamarin.Essentials: Preferences (the app's default shared preferences, as Essentials keeps them),
 // Clipboard (the device's clipboard, the same one ClipboardManager shows) and Share (an outgoing send intent).
 using System;
 using System.Threading.Tasks;
@@ -9,7 +9,7 @@ namespace Xamarin.Essentials
 {
     public static class Preferences
     {
-        static ISharedPreferences Prefs => Android.App.Application.Context.GetSharedPreferences(Device.PackageName + ".xamarinessentials", FileCreationMode.Private);
+        static ISharedPreferences Prefs => Android.App.Application.Context.GetSharedPreferences(Device.PackageName + "_preferences", FileCreationMode.Private);
 
         public static bool ContainsKey(string key) => Prefs.Contains(key);
         public static void Remove(string key) => Prefs.Edit().Remove(key).Apply();

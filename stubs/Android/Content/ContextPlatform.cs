@@ -15,7 +15,6 @@ namespace Android.Content
         public const string ClipboardService = "clipboard", InputMethodService = "input_method";
 
         public virtual Resources Resources => Resources.App;
-        public virtual Resources.Theme Theme => new Resources.Theme(Resources, ThemeResId);
         internal int ThemeResId { get; set; }
         public virtual void SetTheme(int resid) { ThemeResId = resid; }
 
@@ -26,6 +25,8 @@ namespace Android.Content
 
         /// <summary>An intent naming one of the app's activities starts it; any other is sent out of the app.</summary>
         public virtual void StartActivity(Intent intent) => Device.StartActivity(this as Android.App.Activity, intent);
+
+        public virtual void SendBroadcast(Intent intent) => Device.SendBroadcast(intent);
 
         public virtual Context ApplicationContext => Android.App.Application.Context;
         public virtual string PackageName => Device.PackageName;

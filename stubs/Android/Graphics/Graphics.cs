@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android's Android.Graphics: Color, Typeface (named, with style), Rect, Canvas, Paint.
+// Stand-in for Mono.Android's Android.Graphics: Color, Typeface (named, with style), Rect, Canvas, Paint, Drawable.
 using System;
 using System.Globalization;
 
@@ -88,4 +88,9 @@ namespace Android.Graphics
         public PaintFlags Flags { get; set; }
         public float TextSize { get; set; }
     }
+}
+
+namespace Android.Graphics.Drawables
+{
+    public abstract class Drawable : Java.Lang.Object { }
 }

@@ -7,16 +7,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Java.Lang;
 
-namespace Java.Lang
-{
-    public class IndexOutOfBoundsException : Exception
-    {
-        public IndexOutOfBoundsException(string message) : base(message) { }
-    }
-
-    public class NullPointerException : Exception { }
-}
-
 namespace Android.Text
 {
     [Flags]

@@ -2,6 +2,7 @@
 // and Android.Content.PM.Permission: the app's values (strings, colours) from its values XML and the device's screen.
 using System;
 using System.Globalization;
+using Android.Util;
 using Stubs;
 
 namespace Android.Content.Res
@@ -19,17 +20,25 @@ namespace Android.Content.Res
             return Unescape(s);
         }
 
-        /// <summary>A string as aapt compiles it: outer quotes dropped, \n \t \' \" \@ \? unescaped.</summary>
+        /// <summary>A string as aapt compiles it: whitespace runs outside quotes become one space (ends trimmed),
+        /// quotes dropped, \n \t \uXXXX and other backslash escapes resolved.</summary>
         static string Unescape(string s)
         {
-            s = s.Trim();
-            if (s.Length >= 2 && s[0] == '"' && s[s.Length - 1] == '"') s = s.Substring(1, s.Length - 2);
             var b = new System.Text.StringBuilder();
+            bool quoted = false, space = false;
             for (int i = 0; i < s.Length; i++)
             {
-                if (s[i] != '\\' || i + 1 == s.Length) { b.Append(s[i]); continue; }
-                char c = s[++i];
-                b.Append(c == 'n' ? '\n' : c == 't' ? '\t' : c);
+                char c = s[i];
+                if (c == '"') { quoted = !quoted; continue; }
+                if (!quoted && char.IsWhiteSpace(c)) { space = true; continue; }
+                if (space) { if (b.Length > 0) b.Append(' '); space = false; }
+                if (c == '\\' && i + 1 < s.Length)
+                {
+                    c = s[++i];
+                    if (c == 'u' && i + 4 < s.Length) { c = (char)Convert.ToInt32(s.Substring(i + 1, 4), 16); i += 4; }
+                    else c = c == 'n' ? '\n' : c == 't' ? '\t' : c;
+                }
+                b.Append(c);
             }
             return b.ToString();
         }
@@ -47,8 +56,6 @@ namespace Android.Content.Res
             return unchecked((int)uint.Parse(h, NumberStyles.HexNumber));
         }
 
-        public Android.Graphics.Color GetColor(int id, Theme theme) => new Android.Graphics.Color(ColorValue(id));
-
         /// <summary>A font (or a font-family XML kept in drawable): the typeface named after it (e.g. "roboto_bold").</summary>
         public Android.Graphics.Typeface GetFont(int id)
         {
@@ -59,13 +66,6 @@ namespace Android.Content.Res
 
         public DisplayMetrics DisplayMetrics { get; } = new DisplayMetrics();
         public Configuration Configuration => new Configuration { UiMode = UiMode.TypeNormal | (Device.NightMode ? UiMode.NightYes : UiMode.NightNo) };
-
-        public sealed class Theme : Java.Lang.Object
-        {
-            internal Theme(Resources resources, int resId) { Resources = resources; ResId = resId; }
-            public Resources Resources { get; }
-            public int ResId { get; }
-        }
 
         public class NotFoundException : Exception
         {
