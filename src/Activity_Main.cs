@@ -24,7 +24,7 @@ namespace ruff
     /// The launcher activity: creates the settings, view models and store, then hosts the toolbar
     /// row, the pager with the settings (0), textarea (1) and stash (2) pages, and the FAB.
     /// </summary>
-    [Activity(Label = "ruff", MainLauncher = true, WindowSoftInputMode = SoftInput.AdjustResize)]
+    [Activity(Label = "Drafts", MainLauncher = true, WindowSoftInputMode = SoftInput.AdjustResize)]
     public class Activity_Main : AppCompatActivity
     {
         // State
