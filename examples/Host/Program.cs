@@ -9,7 +9,7 @@ using Android.Views;
 using Android.Widget;
 using Stubs;
 
-static class Program
+public static class Program
 {
     static List<string> _last = new List<string>();
 
@@ -21,9 +21,7 @@ static class Program
             return 2;
         }
 
-        Device.Start(args[0]);
-        Device.Launch(typeof(ruff.Activity_Main));
-        Device.Looper.Pump(800);
+        Launch(args[0]);
         Print(full: true);
 
         string line;
@@ -48,8 +46,16 @@ static class Program
         return 0;
     }
 
+    /// <summary>Launches the app as the device's launcher does, with its data folder.</summary>
+    public static void Launch(string dataFolder)
+    {
+        Device.Start(dataFolder);
+        Device.Launch(typeof(ruff.Activity_Main));
+        Device.Looper.Pump(800);
+    }
+
     /// <summary>Runs one command; false when it printed its own answer.</summary>
-    static bool Run(string line)
+    public static bool Run(string line)
     {
         int sp = line.IndexOf(' ');
         string cmd = sp < 0 ? line : line.Substring(0, sp);
@@ -83,7 +89,7 @@ static class Program
                 Device.Looper.Run(() => Device.ChooseMenuItem(ResourceMap.Id("id", arg)));
                 break;
             case "dialog":
-                Device.Looper.Run(() => Device.Dialog.GetButton(arg == "positive" ? -1 : arg == "negative" ? -2 : -3).PerformClick());
+                Device.Looper.Run(() => Device.TapDialogButton(arg == "positive" ? Android.App.DialogButtonType.Positive : arg == "negative" ? Android.App.DialogButtonType.Negative : Android.App.DialogButtonType.Neutral));
                 break;
             case "keyboard":
                 Device.Looper.Run(() => Device.SetKeyboard(arg == "up"));
@@ -103,15 +109,14 @@ static class Program
                 break;
             case "widget":
                 Device.Looper.Pump(100);
-                foreach (var w in Device.Looper.Run(() => Device.UpdateWidgets())) Console.WriteLine("  " + w);
+                foreach (var w in Device.UpdateWidgets()) Console.WriteLine("  " + w);
                 Device.Looper.Pump(300);
                 return false;
             case "wait":
                 Device.Looper.Pump(int.Parse(arg));
                 return true;
             case "html":
-                Device.Looper.Pump(300);
-                Console.WriteLine(Device.Looper.Run(() => ruff.droid.ViewModels.ViewModel_Droid.Instance().Db().select(ruff.shared.ViewModels.ViewModel.Instance().DraftHandler().Current().Id).Content));
+                Console.WriteLine(Html());
                 return false;
             case "screen":
                 break;
@@ -123,11 +128,17 @@ static class Program
         return true;
     }
 
+    /// <summary>The draft's HTML, in the form the app saves it.</summary>
+    public static string Html()
+    {
+        return Device.Looper.Run(() => Android.Text.Html.ToHtml(new Android.Text.SpannableString(ruff.Activity_Main.Instance().Content().Textarea().EditableText)));
+    }
+
     /// <summary>The nth visible view with that id name: "ID" or "ID#n".</summary>
     static View Find(string arg)
     {
         var parts = arg.Split('#');
-        var root = Device.CurrentActivity.Window.DecorView;
+        var root = Device.CurrentActivity?.Window.DecorView ?? throw new ArgumentException("no app on screen");
         var v = Device.Find(root, parts[0], parts.Length > 1 ? int.Parse(parts[1]) : 0);
         if (v == null) throw new ArgumentException("no visible view " + arg);
         return v;
@@ -151,8 +162,9 @@ static class Program
         foreach (var i in Device.TakeSentIntents()) Console.WriteLine("intent: " + i);
     }
 
-    static List<string> Screen()
+    public static List<string> Screen()
     {
+        if (Device.CurrentActivity == null) return new List<string> { "[home screen]" };
         var lines = new List<string> { "[" + Device.CurrentActivity.GetType().Name + "]" };
         lines.AddRange(Device.Describe(Device.CurrentActivity.Window.DecorView));
         if (Device.Dialog != null) lines.AddRange(Device.Describe(Device.Dialog).Select(l => "dialog: " + l));

@@ -94,7 +94,7 @@ namespace Stubs
             var (_, name) = ResourceMap.Name(v.Id);
             if (name != null) line += " #" + name;
             if (v is TextView t) line += " \"" + t.Text.Replace("\n", "\\n") + "\" color=" + new Android.Graphics.Color(t.CurrentTextColor);
-            if (v.GetType().GetProperty("BackgroundResource")?.GetValue(v) is int bg && bg != 0) { var (k, n) = ResourceMap.Name(bg); line += " background=@" + k + "/" + n; }
+            if (v.BackgroundResource != 0) { var (k, n) = ResourceMap.Name(v.BackgroundResource); line += " background=@" + k + "/" + n; }
             if (!v.Enabled) line += " disabled";
             if (w.Views?.ClickIntents.ContainsKey(v.Id) == true) line += " (tap: opens " + w.Views.ClickIntents[v.Id].Intent.Component?.Type?.Name + ")";
             lines.Add(line);

@@ -33,7 +33,7 @@ namespace Android
     {
         public sealed class Id
         {
-            public const int Button1 = 16908313, Button2 = 16908314, Button3 = 16908315, Content = 16908290, Copy = 16908321, Custom = 16908331, Cut = 16908320,
+            public const int Button1 = 16908313, Button2 = 16908314, Button3 = 16908315, Content = 16908290, Copy = 16908321, Cut = 16908320,
                 Message = 16908299, Paste = 16908322, SelectAll = 16908319, Title = 16908310;
         }
     }
@@ -89,7 +89,6 @@ namespace Android.App
         public void SetTitle(string title) { _title = title; if (FindViewById<TextView>(Resource.Id.Title) is TextView t) { t.Text = title; t.Visibility = Vis(title); } }
         public void SetMessage(string message) { _message = message; if (FindViewById<TextView>(Resource.Id.Message) is TextView t) { t.Text = message; t.Visibility = Vis(message); } }
         internal void SetButton(int which, string text, Action<IDialogInterface, int> click) => _buttons[which] = (text, click);
-        internal View CustomView { get; set; }
 
         static ViewStates Vis(string s) => string.IsNullOrEmpty(s) ? ViewStates.Gone : ViewStates.Visible;
         static int ButtonId(int which) => which == (int)DialogButtonType.Positive ? Resource.Id.Button1 : which == (int)DialogButtonType.Negative ? Resource.Id.Button2 : Resource.Id.Button3;
@@ -97,16 +96,13 @@ namespace Android.App
         /// <summary>The button of a DialogButtonType (null before the dialog is shown).</summary>
         public Button GetButton(int whichButton) => FindViewById<Button>(ButtonId(whichButton));
 
-        /// <summary>The alert's layout: title, message, custom view, then the neutral, negative and positive buttons.
+        /// <summary>The alert's layout: title, message, then the neutral, negative and positive buttons.
         /// A button tap calls its listener with the button's type, then dismisses the dialog.</summary>
         protected override void OnCreate(Android.OS.Bundle savedInstanceState)
         {
             var root = new LinearLayout(Context) { Orientation = Orientation.Vertical };
             root.AddView(new TextView(Context) { Id = Resource.Id.Title, Text = _title ?? "", Visibility = Vis(_title) });
             root.AddView(new TextView(Context) { Id = Resource.Id.Message, Text = _message ?? "", Visibility = Vis(_message) });
-            var custom = new FrameLayout(Context) { Id = Resource.Id.Custom, Visibility = CustomView == null ? ViewStates.Gone : ViewStates.Visible };
-            if (CustomView != null) custom.AddView(CustomView);
-            root.AddView(custom);
             var bar = new LinearLayout(Context);
             foreach (int which in new[] { (int)DialogButtonType.Neutral, (int)DialogButtonType.Negative, (int)DialogButtonType.Positive })
             {
@@ -133,24 +129,14 @@ namespace Android.App
             { _dialog.SetButton(which, text, handler == null ? null : (d, w) => handler(d, new DialogClickEventArgs(w))); return this; }
 
             public Builder SetTitle(string title) { _dialog.SetTitle(title); return this; }
-            public Builder SetTitle(int titleId) => SetTitle(Text(titleId));
             public Builder SetMessage(string message) { _dialog.SetMessage(message); return this; }
             public Builder SetMessage(int messageId) => SetMessage(Text(messageId));
-            public Builder SetView(View view) { _dialog.CustomView = view; return this; }
             public Builder SetCancelable(bool cancelable) { _dialog.SetCancelable(cancelable); return this; }
 
-            public Builder SetPositiveButton(string text, IDialogInterfaceOnClickListener listener) => Button((int)DialogButtonType.Positive, text, listener);
             public Builder SetPositiveButton(int textId, IDialogInterfaceOnClickListener listener) => Button((int)DialogButtonType.Positive, Text(textId), listener);
             public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) => Button((int)DialogButtonType.Positive, text, handler);
-            public Builder SetPositiveButton(int textId, EventHandler<DialogClickEventArgs> handler) => Button((int)DialogButtonType.Positive, Text(textId), handler);
-            public Builder SetNegativeButton(string text, IDialogInterfaceOnClickListener listener) => Button((int)DialogButtonType.Negative, text, listener);
             public Builder SetNegativeButton(int textId, IDialogInterfaceOnClickListener listener) => Button((int)DialogButtonType.Negative, Text(textId), listener);
-            public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) => Button((int)DialogButtonType.Negative, text, handler);
-            public Builder SetNegativeButton(int textId, EventHandler<DialogClickEventArgs> handler) => Button((int)DialogButtonType.Negative, Text(textId), handler);
-            public Builder SetNeutralButton(string text, IDialogInterfaceOnClickListener listener) => Button((int)DialogButtonType.Neutral, text, listener);
             public Builder SetNeutralButton(int textId, IDialogInterfaceOnClickListener listener) => Button((int)DialogButtonType.Neutral, Text(textId), listener);
-            public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) => Button((int)DialogButtonType.Neutral, text, handler);
-            public Builder SetNeutralButton(int textId, EventHandler<DialogClickEventArgs> handler) => Button((int)DialogButtonType.Neutral, Text(textId), handler);
 
             public AlertDialog Create() => _dialog;
             public AlertDialog Show() { _dialog.Show(); return _dialog; }

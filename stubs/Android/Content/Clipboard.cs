@@ -8,15 +8,6 @@ namespace Android.Content
     public class ClipboardManager : Java.Lang.Object
     {
         public ClipData PrimaryClip { get => Device.Clipboard; set => Device.Clipboard = value ?? throw new ArgumentNullException(nameof(value)); }
-        public void SetPrimaryClip(ClipData clip) => PrimaryClip = clip;
-        public bool HasPrimaryClip => Device.Clipboard != null;
-        public ClipDescription PrimaryClipDescription => Device.Clipboard?.Description;
-        /// <summary>The clip's text (the older API): reading coerces the first item, writing puts a plain-text clip.</summary>
-        public string Text
-        {
-            get => Device.Clipboard?.ItemCount > 0 ? Device.Clipboard.GetItemAt(0).CoerceToText(null) : null;
-            set => Device.Clipboard = ClipData.NewPlainText(null, value);
-        }
     }
 
     public class ClipData : Java.Lang.Object
@@ -32,7 +23,6 @@ namespace Android.Content
         public ClipDescription Description { get; }
         public int ItemCount => _items.Count;
         public Item GetItemAt(int index) => _items[index];
-        public void AddItem(Item item) => _items.Add(item);
 
         public class Item : Java.Lang.Object
         {
@@ -41,7 +31,6 @@ namespace Android.Content
             public string Text { get; }
             public string HtmlText { get; }
             public string CoerceToText(Context context) => Text ?? HtmlText ?? "";
-            public string CoerceToHtmlText(Context context) => HtmlText ?? (Text == null ? "" : System.Net.WebUtility.HtmlEncode(Text));
         }
     }
 
@@ -51,8 +40,6 @@ namespace Android.Content
         readonly string[] _mimeTypes;
         public ClipDescription(string label, string[] mimeTypes) { Label = label; _mimeTypes = mimeTypes; }
         public string Label { get; }
-        public int MimeTypeCount => _mimeTypes.Length;
-        public string GetMimeType(int index) => _mimeTypes[index];
         public bool HasMimeType(string mimeType) => Array.Exists(_mimeTypes, m => m == mimeType || (mimeType.EndsWith("/*") && m.StartsWith(mimeType.Substring(0, mimeType.Length - 1))));
     }
 }

@@ -15,11 +15,9 @@ namespace Android.Content
     public class Intent : Java.Lang.Object
     {
         public const string ActionMain = "android.intent.action.MAIN", ActionView = "android.intent.action.VIEW",
-            ActionSend = "android.intent.action.SEND", ActionSendto = "android.intent.action.SENDTO",
-            ActionChooser = "android.intent.action.CHOOSER", ExtraText = "android.intent.extra.TEXT",
+            ActionSend = "android.intent.action.SEND", ActionChooser = "android.intent.action.CHOOSER", ExtraText = "android.intent.extra.TEXT",
             ExtraHtmlText = "android.intent.extra.HTML_TEXT", ExtraSubject = "android.intent.extra.SUBJECT",
-            ExtraTitle = "android.intent.extra.TITLE", ExtraIntent = "android.intent.extra.INTENT",
-            CategoryLauncher = "android.intent.category.LAUNCHER";
+            ExtraTitle = "android.intent.extra.TITLE", ExtraIntent = "android.intent.extra.INTENT";
 
         public Intent() { }
         public Intent(string action) { Action = action; }
@@ -47,28 +45,18 @@ namespace Android.Content
         public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
         public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
         public Intent SetComponent(ComponentName component) { Component = component; return this; }
-        public Intent SetClass(Context packageContext, Type type) => SetComponent(new ComponentName(packageContext, type));
 
         Intent Put(string name, object value) { (Extras ??= new Bundle()).Put(name, value); return this; }
         public Intent PutExtra(string name, string value) => Put(name, value);
         public Intent PutExtra(string name, int value) => Put(name, value);
-        public Intent PutExtra(string name, bool value) => Put(name, value);
-        public Intent PutExtra(string name, long value) => Put(name, value);
         public Intent PutExtra(string name, int[] value) => Put(name, value);
         public Intent PutExtra(string name, Java.Lang.Object value) => Put(name, value);
-        public Intent PutExtras(Bundle extras) { foreach (var k in extras.KeySet()) Put(k, extras.Get(k)); return this; }
 
-        public bool HasExtra(string name) => Extras?.ContainsKey(name) == true;
         public string GetStringExtra(string name) => Extras?.GetString(name);
-        public int GetIntExtra(string name, int defaultValue) => Extras?.Get(name) is int i ? i : defaultValue;
-        public bool GetBooleanExtra(string name, bool defaultValue) => Extras?.Get(name) is bool b ? b : defaultValue;
-        public int[] GetIntArrayExtra(string name) => Extras?.GetIntArray(name);
-        public Java.Lang.Object GetParcelableExtra(string name) => Extras?.Get(name) as Java.Lang.Object;
 
         /// <summary>A chooser asking the user which app receives the target intent.</summary>
         public static Intent CreateChooser(Intent target, string title) =>
             new Intent(ActionChooser).PutExtra(ExtraIntent, target).PutExtra(ExtraTitle, title);
-        public static Intent CreateChooser(Intent target, Java.Lang.ICharSequence title) => CreateChooser(target, title?.ToString());
 
         /// <summary>The intent as a URI ("intent:#Intent;...;end", or "android-app://PACKAGE/#Intent;...;end").</summary>
         public string ToUri(IntentUriType flags)
@@ -108,8 +96,7 @@ namespace Android.Content
     public sealed class ComponentName : Java.Lang.Object
     {
         public ComponentName(string pkg, string cls) { PackageName = pkg; ClassName = cls; }
-        public ComponentName(Context pkg, string cls) : this(pkg?.PackageName ?? Stubs.Device.PackageName, cls) { }
-        public ComponentName(Context pkg, Type cls) : this(pkg, cls.FullName.Replace('+', '$')) { Type = cls; }
+        public ComponentName(Context pkg, Type cls) : this(pkg?.PackageName ?? Stubs.Device.PackageName, cls.FullName.Replace('+', '$')) { Type = cls; }
         public ComponentName(Context pkg, Java.Lang.Class cls) : this(pkg, cls.Type) { }
         public string PackageName { get; }
         public string ClassName { get; }
@@ -117,8 +104,6 @@ namespace Android.Content
         public Type Type { get; }
         public string FlattenToShortString() => PackageName + "/" + ClassName;
         public override string ToString() => "ComponentInfo{" + FlattenToShortString() + "}";
-        public override bool Equals(object o) => o is ComponentName c && c.PackageName == PackageName && c.ClassName == ClassName;
-        public override int GetHashCode() => (PackageName + "/" + ClassName).GetHashCode();
     }
 
     /// <summary>Code that receives broadcast intents.</summary>

@@ -1,6 +1,5 @@
 // Stand-in for Mono.Android's Android.Graphics: Color, Typeface (named, with style), Rect, Canvas, Paint, Drawable.
 using System;
-using System.Globalization;
 
 namespace Android.Graphics
 {
@@ -15,28 +14,9 @@ namespace Android.Graphics
         public byte G => (byte)(_argb >> 8);
         public byte B => (byte)_argb;
         public int ToArgb() => _argb;
-        public static Color Argb(int a, int r, int g, int b) => new Color(r, g, b, a);
-        public static Color Rgb(int r, int g, int b) => new Color(r, g, b);
-        /// <summary>#RRGGBB or #AARRGGBB, or one of the names Android knows.</summary>
-        public static Color ParseColor(string s)
-        {
-            if (s != null && s.StartsWith("#") && (s.Length == 7 || s.Length == 9) && uint.TryParse(s.Substring(1), NumberStyles.HexNumber, null, out uint v))
-                return new Color((int)(s.Length == 7 ? v | 0xFF000000 : v));
-            switch (s?.ToLowerInvariant())
-            {
-                case "black": return Black; case "white": return White; case "red": return Red; case "green": return Green;
-                case "blue": return Blue; case "gray": case "grey": return Gray; case "transparent": return Transparent;
-            }
-            throw new ArgumentException("Unknown color");
-        }
         public static Color Black => new Color(unchecked((int)0xFF000000));
         public static Color White => new Color(-1);
-        public static Color Red => new Color(unchecked((int)0xFFFF0000));
-        public static Color Green => new Color(unchecked((int)0xFF00FF00));
-        public static Color Blue => new Color(unchecked((int)0xFF0000FF));
-        public static Color Gray => new Color(unchecked((int)0xFF888888));
         public static Color DarkRed => new Color(unchecked((int)0xFF8B0000));
-        public static Color Transparent => new Color(0);
         public bool Equals(Color o) => o._argb == _argb;
         public override bool Equals(object o) => o is Color c && Equals(c);
         public override int GetHashCode() => _argb;
@@ -53,26 +33,17 @@ namespace Android.Graphics
         readonly string _family;
         Typeface(string family, TypefaceStyle style) { _family = family ?? "sans-serif"; Style = style; }
         public TypefaceStyle Style { get; }
-        public bool IsBold => (Style & TypefaceStyle.Bold) != 0;
-        public bool IsItalic => (Style & TypefaceStyle.Italic) != 0;
         public static Typeface Create(string familyName, TypefaceStyle style) => new Typeface(familyName, style);
         public static Typeface Create(Typeface family, TypefaceStyle style) => new Typeface(family?._family, style);
-        public static Typeface DefaultFromStyle(TypefaceStyle style) => new Typeface("sans-serif", style);
         public static readonly Typeface Default = new Typeface("sans-serif", TypefaceStyle.Normal);
-        public static readonly Typeface DefaultBold = new Typeface("sans-serif", TypefaceStyle.Bold);
-        public static readonly Typeface SansSerif = Default, Serif = new Typeface("serif", 0), Monospace = new Typeface("monospace", 0);
         /// <summary>The family name, with the style when not normal (e.g. "latolight", "sans-serif bold").</summary>
         public override string ToString() => Style == 0 ? _family : _family + " " + Style.ToString().ToLowerInvariant();
     }
 
     public class Rect : Java.Lang.Object
     {
-        public Rect() { }
-        public Rect(int left, int top, int right, int bottom) { Set(left, top, right, bottom); }
         public int Left, Top, Right, Bottom;
         public void Set(int left, int top, int right, int bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
-        public int Width() => Right - Left;
-        public int Height() => Bottom - Top;
     }
 
     public class Canvas : Java.Lang.Object { }
@@ -86,7 +57,6 @@ namespace Android.Graphics
         public Typeface SetTypeface(Typeface typeface) { Typeface = typeface; return typeface; }
         public Color Color { get; set; }
         public PaintFlags Flags { get; set; }
-        public float TextSize { get; set; }
     }
 }
 

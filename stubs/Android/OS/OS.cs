@@ -13,21 +13,14 @@ namespace Android.OS
         public object Get(string key) => _map.TryGetValue(key, out var v) ? v : null;
         public bool ContainsKey(string key) => _map.ContainsKey(key);
         public ICollection<string> KeySet() => _map.Keys;
-        public int Size() => _map.Count;
-        public bool IsEmpty => _map.Count == 0;
-        public void Remove(string key) => _map.Remove(key);
-        public void Clear() => _map.Clear();
 
         public void PutString(string key, string value) => Put(key, value);
         public void PutInt(string key, int value) => Put(key, value);
         public void PutBoolean(string key, bool value) => Put(key, value);
-        public void PutLong(string key, long value) => Put(key, value);
         public void PutIntArray(string key, int[] value) => Put(key, value);
         public string GetString(string key) => Get(key) as string;
-        public string GetString(string key, string defaultValue) => Get(key) as string ?? defaultValue;
         public int GetInt(string key, int defaultValue = 0) => Get(key) is int v ? v : defaultValue;
         public bool GetBoolean(string key, bool defaultValue = false) => Get(key) is bool v ? v : defaultValue;
-        public long GetLong(string key, long defaultValue = 0) => Get(key) is long v ? v : defaultValue;
         public int[] GetIntArray(string key) => Get(key) as int[];
     }
 
@@ -41,7 +34,6 @@ namespace Android.OS
         public static class VERSION
         {
             public static BuildVersionCodes SdkInt => BuildVersionCodes.Q;
-            public static string Release => "10";
         }
     }
 }

@@ -66,10 +66,8 @@ namespace Android.Text
                         if ((ss.Style & TypefaceStyle.Bold) != 0) o.Append("<b>");
                         if ((ss.Style & TypefaceStyle.Italic) != 0) o.Append("<i>");
                     }
-                    if (sp is TypefaceSpan ts && ts.Family == "monospace") o.Append("<tt>");
                     if (sp is UnderlineSpan) o.Append("<u>");
                     if (sp is StrikethroughSpan) o.Append("<span style=\"text-decoration:line-through;\">");
-                    if (sp is RelativeSizeSpan rs) o.Append(string.Format(CultureInfo.InvariantCulture, "<span style=\"font-size:{0:0.00}em;\">", rs.SizeChange));
                     if (sp is ForegroundColorSpan fc) o.Append($"<span style=\"color:#{fc.ForegroundColor & 0xFFFFFF:X6};\">");
                     if (sp is BackgroundColorSpan bc) o.Append($"<span style=\"background-color:#{bc.BackgroundColor & 0xFFFFFF:X6};\">");
                 }
@@ -77,9 +75,8 @@ namespace Android.Text
                 for (int j = style.Length - 1; j >= 0; j--)
                 {
                     var sp = style[j];
-                    if (sp is BackgroundColorSpan || sp is ForegroundColorSpan || sp is RelativeSizeSpan || sp is StrikethroughSpan) o.Append("</span>");
+                    if (sp is BackgroundColorSpan || sp is ForegroundColorSpan || sp is StrikethroughSpan) o.Append("</span>");
                     if (sp is UnderlineSpan) o.Append("</u>");
-                    if (sp is TypefaceSpan ts && ts.Family == "monospace") o.Append("</tt>");
                     if (sp is StyleSpan ss)
                     {
                         if ((ss.Style & TypefaceStyle.Bold) != 0) o.Append("</b>");
@@ -177,9 +174,6 @@ namespace Android.Text
                 case "i": case "em": case "cite": case "dfn": Start(b, new Mark("italic")); break;
                 case "u": Start(b, new Mark("underline")); break;
                 case "s": case "strike": case "del": Start(b, new Mark("strike")); break;
-                case "tt": Start(b, new Mark("mono")); break;
-                case "big": Start(b, new Mark("big")); break;
-                case "small": Start(b, new Mark("small")); break;
             }
         }
 
@@ -203,9 +197,6 @@ namespace Android.Text
                 case "i": case "em": case "cite": case "dfn": End(b, "italic", () => new StyleSpan(TypefaceStyle.Italic)); break;
                 case "u": End(b, "underline", () => new UnderlineSpan()); break;
                 case "s": case "strike": case "del": End(b, "strike", () => new StrikethroughSpan()); break;
-                case "tt": End(b, "mono", () => new TypefaceSpan("monospace")); break;
-                case "big": End(b, "big", () => new RelativeSizeSpan(1.25f)); break;
-                case "small": End(b, "small", () => new RelativeSizeSpan(0.8f)); break;
             }
         }
 
@@ -222,11 +213,7 @@ namespace Android.Text
             if (m.Success && m.Groups[1].Value.Equals("line-through", StringComparison.OrdinalIgnoreCase)) Start(b, new Mark("strike"));
         }
 
-        static int? HtmlColor(string s)
-        {
-            if (s.StartsWith("#") && int.TryParse(s.Substring(1), NumberStyles.HexNumber, null, out int v)) return v;
-            try { return Color.ParseColor(s).ToArgb(); } catch (ArgumentException) { return null; }
-        }
+        static int? HtmlColor(string s) => s.StartsWith("#") && int.TryParse(s.Substring(1), NumberStyles.HexNumber, null, out int v) ? v : null;
 
         static void AppendNewlines(SpannableStringBuilder b, int min)
         {

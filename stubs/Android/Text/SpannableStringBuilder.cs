@@ -52,7 +52,6 @@ namespace Android.Text
         IEditable Append(ICharSequence text);
         IEditable Append(char text);
         void Clear();
-        void ClearSpans();
     }
 
     public static class IEditableExtensions
@@ -73,7 +72,6 @@ namespace Android.Text
             if (source is ISpanned sp) _spans.CopyFrom(sp, 0, _text.Length, false);
         }
         public SpannableString(string source) { _text = source ?? ""; }
-        public static SpannableString ValueOf(ICharSequence source) => source as SpannableString ?? new SpannableString(source);
         public char CharAt(int index) => _text[index];
         public int Length() => _text.Length;
         public ICharSequence SubSequenceFormatted(int start, int end)
@@ -136,7 +134,6 @@ namespace Android.Text
         public int GetSpanEnd(Java.Lang.Object tag) => _spans.End(tag);
         public SpanTypes GetSpanFlags(Java.Lang.Object tag) => _spans.Flags(tag);
         public int NextSpanTransition(int start, int limit, Class type) => _spans.NextTransition(start, limit, type);
-        public void ClearSpans() => _spans.Clear();
 
         public SpannableStringBuilder Replace(int st, int en, ICharSequence text) => Replace(st, en, text, 0, text.Length());
         public SpannableStringBuilder Replace(int st, int en, string text) => Replace(st, en, new Java.Lang.String(text));
@@ -243,7 +240,6 @@ namespace Stubs
         public int End(Java.Lang.Object what) => Find(what)?.End ?? -1;
         public SpanTypes Flags(Java.Lang.Object what) => Find(what)?.Flags ?? 0;
         public void Remove(Java.Lang.Object what) { var r = Find(what); if (r != null) _list.Remove(r); }
-        public void Clear() => _list.Clear();
         public void ResetOrder() => _insertCount = 0;
 
         /// <summary>Adds or moves a span; a zero-length exclusive-exclusive span is silently ignored, as the builder does.</summary>

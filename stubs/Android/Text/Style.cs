@@ -26,22 +26,6 @@ namespace Android.Text.Style
         public override void UpdateMeasureState(TextPaint tp) => tp.SetTypeface(Typeface.Create(tp.Typeface, (tp.Typeface?.Style ?? 0) | Style));
     }
 
-    public class TypefaceSpan : MetricAffectingSpan
-    {
-        public TypefaceSpan(string family) { Family = family; }
-        public string Family { get; }
-        public override void UpdateDrawState(TextPaint tp) => UpdateMeasureState(tp);
-        public override void UpdateMeasureState(TextPaint tp) => tp.SetTypeface(Typeface.Create(Family, tp.Typeface?.Style ?? 0));
-    }
-
-    public class RelativeSizeSpan : MetricAffectingSpan
-    {
-        public RelativeSizeSpan(float proportion) { SizeChange = proportion; }
-        public float SizeChange { get; }
-        public override void UpdateDrawState(TextPaint tp) => UpdateMeasureState(tp);
-        public override void UpdateMeasureState(TextPaint tp) => tp.TextSize *= SizeChange;
-    }
-
     public class UnderlineSpan : CharacterStyle
     {
         public override void UpdateDrawState(TextPaint tp) => tp.Flags |= PaintFlags.UnderlineText;

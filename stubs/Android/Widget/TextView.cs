@@ -13,7 +13,7 @@ using Java.Lang;
 
 namespace Android.Util
 {
-    public enum ComplexUnitType { Px = 0, Dip = 1, Sp = 2, Pt = 3, In = 4, Mm = 5 }
+    public enum ComplexUnitType { Px = 0, Dip = 1, Sp = 2 }
 }
 
 namespace Android.Text
@@ -21,10 +21,8 @@ namespace Android.Text
     [Flags]
     public enum InputTypes
     {
-        Null = 0, ClassText = 1, ClassNumber = 2, ClassPhone = 3, ClassDatetime = 4, MaskClass = 15, MaskVariation = 0xFF0, MaskFlags = 0xFFF000,
-        TextVariationEmailAddress = 0x20, TextVariationPassword = 0x80, TextVariationUri = 0x10,
-        TextFlagCapCharacters = 0x1000, TextFlagCapWords = 0x2000, TextFlagCapSentences = 0x4000, TextFlagAutoCorrect = 0x8000,
-        TextFlagAutoComplete = 0x10000, TextFlagMultiLine = 0x20000, TextFlagImeMultiLine = 0x40000, TextFlagNoSuggestions = 0x80000,
+        Null = 0, ClassText = 1, ClassNumber = 2, MaskClass = 15, TextVariationPassword = 0x80,
+        TextFlagCapWords = 0x2000, TextFlagCapSentences = 0x4000, TextFlagMultiLine = 0x20000, TextFlagNoSuggestions = 0x80000,
     }
 
     public class TextChangedEventArgs : EventArgs
@@ -59,17 +57,16 @@ namespace Android.Widget
         public TextView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { Init(attrs); }
 
         /// <summary>As Android's constructor: an editable view is focusable and multi-line text unless its XML
-        /// inputType or singleLine says otherwise; gravity from the XML.</summary>
+        /// inputType says otherwise; gravity from the XML.</summary>
         void Init(IAttributeSet attrs)
         {
             const string ns = "http://schemas.android.com/apk/res/android";
             _movement = DefaultMovementMethod;
             if (DefaultEditable) { Focusable = FocusableInTouchMode = true; _inputType = InputTypes.ClassText | InputTypes.TextFlagMultiLine; }
             string s;
-            if ((s = attrs?.GetAttributeValue(ns, "singleLine")) != null) SetSingleLine(s == "true");
             if ((s = attrs?.GetAttributeValue(ns, "inputType")) != null)
-                InputType = s.Split('|').Select(n => n.Trim()).Aggregate(InputTypes.Null, (t, n) => t | new[] { "Class" + n, n.Replace("text", "TextFlag"), n.Replace("text", "TextVariation") }
-                    .Select(c => Enum.TryParse<InputTypes>(c, true, out var v) ? v : 0).FirstOrDefault(v => v != 0));
+                InputType = s.Split('|').Select(n => n.Trim()).Aggregate(InputTypes.Null, (t, n) => t | (n.StartsWith("text") ? InputTypes.ClassText : 0)
+                    | new[] { "Class" + n, n.Replace("text", "TextFlag"), n.Replace("text", "TextVariation") }.Select(c => Enum.TryParse<InputTypes>(c, true, out var v) ? v : 0).FirstOrDefault(v => v != 0));
             if ((s = attrs?.GetAttributeValue(ns, "gravity")) != null)
                 Gravity = s.Split('|').Aggregate(GravityFlags.NoGravity, (g, n) => g | (Enum.TryParse<GravityFlags>(n.Replace("_", ""), true, out var v) ? v : 0));
             SetText("", BufferType.Normal);
@@ -83,8 +80,6 @@ namespace Android.Widget
         public string Text { get => _text.ToString(); set => SetText(value, BufferType.Normal); }
         public IEditable EditableText => _text as IEditable;
         public int Length() => _text.Length();
-        public void SetText(string text) => SetText(text, BufferType.Normal);
-        public void SetText(ICharSequence text) => SetText(text, BufferType.Normal);
         public void SetText(string text, BufferType type) => SetText(new Java.Lang.String(text), type);
 
         /// <summary>Android's setText: watchers told before, the text made Editable (EditText) or Spannable, watchers told on and after.</summary>
@@ -107,13 +102,6 @@ namespace Android.Widget
             }
             SendOnTextChanged(text, 0, oldlen, text.Length());
             if (notify) SendAfterTextChanged((IEditable)text);
-        }
-
-        public void Append(string text) => Append(new Java.Lang.String(text));
-        public void Append(ICharSequence text)
-        {
-            if (!(_text is IEditable)) SetText(_text, BufferType.Editable);
-            ((IEditable)_text).Append(text);
         }
 
         // ---- watchers ----
@@ -171,9 +159,8 @@ namespace Android.Widget
         public void SetTextSize(ComplexUnitType unit, float size)
         {
             var m = Android.Content.Res.Resources.App.DisplayMetrics;
-            TextSize = unit switch { ComplexUnitType.Dip => size * m.Density, ComplexUnitType.Sp => size * m.ScaledDensity, ComplexUnitType.Pt => size * m.Xdpi / 72, ComplexUnitType.In => size * m.Xdpi, ComplexUnitType.Mm => size * m.Xdpi / 25.4f, _ => size };
+            TextSize = unit == ComplexUnitType.Dip ? size * m.Density : unit == ComplexUnitType.Sp ? size * m.ScaledDensity : size;
         }
-        public void SetTextSize(float size) => SetTextSize(ComplexUnitType.Sp, size);
         public int CurrentTextColor { get; private set; } = unchecked((int)0xFF000000);
         public void SetTextColor(Color color) => CurrentTextColor = color.ToArgb();
         public GravityFlags Gravity { get; set; } = GravityFlags.Top | GravityFlags.Start;
@@ -204,14 +191,9 @@ namespace Android.Widget
             get => _inputType;
             set { _inputType = value; _singleLine = (value & (InputTypes.MaskClass | InputTypes.TextFlagMultiLine)) != (InputTypes.ClassText | InputTypes.TextFlagMultiLine); }
         }
-        public void SetSingleLine(bool singleLine)
-        {
-            _singleLine = singleLine;
-            if ((_inputType & InputTypes.MaskClass) == InputTypes.ClassText) _inputType = singleLine ? _inputType & ~InputTypes.TextFlagMultiLine : _inputType | InputTypes.TextFlagMultiLine;
-        }
 
-        /// <summary>The key listener of an editable text: Enter puts a newline (a single-line field only consumes it),
-        /// Del deletes the selection or the character before the caret, printable keys replace the selection.</summary>
+        /// <summary>The key listener of an editable text: Enter puts a newline over the selection (a single-line
+        /// field only consumes it), Del deletes the selection or the character before the caret.</summary>
         public override bool OnKeyDown(Keycode keyCode, KeyEvent e)
         {
             if (!(_text is IEditable ed) || !DefaultEditable || !Enabled) return base.OnKeyDown(keyCode, e);
@@ -225,8 +207,8 @@ namespace Android.Widget
                 ed.Delete(b >= 2 && char.IsSurrogatePair(ed.CharAt(b - 2), ed.CharAt(b - 1)) ? b - 2 : b - 1, b);
                 return true;
             }
-            if (e.UnicodeChar == 0) return base.OnKeyDown(keyCode, e);
-            Stubs.Device.Commit(ed, ((char)e.UnicodeChar).ToString());
+            if (keyCode != Keycode.Enter) return base.OnKeyDown(keyCode, e);
+            Stubs.Device.Commit(ed, "\n");
             return true;
         }
         public override bool OnKeyUp(Keycode keyCode, KeyEvent e) => keyCode == Keycode.Enter && _singleLine && DefaultEditable && Enabled || base.OnKeyUp(keyCode, e);
@@ -237,12 +219,12 @@ namespace Android.Widget
             int s = Math.Max(0, SelectionStart), e = Math.Max(0, SelectionEnd), min = Math.Min(s, e), max = Math.Max(s, e);
             switch (id)
             {
-                case 16908319: if (_text is ISpannable sp) Selection.SelectAll(sp); return true;
-                case 16908320: case 16908321:
+                case Android.Resource.Id.SelectAll: if (_text is ISpannable sp) Selection.SelectAll(sp); return true;
+                case Android.Resource.Id.Cut: case Android.Resource.Id.Copy:
                     Stubs.Device.Clipboard = Android.Content.ClipData.NewPlainText(null, _text.ToString().Substring(min, max - min));
-                    if (id == 16908320 && _text is IEditable ce) ce.Delete(min, max);
+                    if (id == Android.Resource.Id.Cut && _text is IEditable ce) ce.Delete(min, max);
                     return true;
-                case 16908322:
+                case Android.Resource.Id.Paste:
                     var clip = Stubs.Device.Clipboard;
                     if (clip != null && _text is IEditable pe)
                         for (int i = 0; i < clip.ItemCount; i++)
@@ -269,7 +251,6 @@ namespace Android.Widget
 
         public void SetSelection(int index) => Selection.SetSelection(EditableText, index);
         public void SetSelection(int start, int stop) => Selection.SetSelection(EditableText, start, stop);
-        public void SelectAll() => Selection.SelectAll(EditableText);
     }
 }
 
@@ -287,16 +268,10 @@ namespace Android.Text.Method
         public void Initialize(Android.Widget.TextView widget, ISpannable text) => Selection.SetSelection(text, 0);
     }
 
-    public class ScrollingMovementMethod : Java.Lang.Object, IMovementMethod
-    {
-        public static ScrollingMovementMethod Instance { get; } = new ScrollingMovementMethod();
-        public void Initialize(Android.Widget.TextView widget, ISpannable text) { }
-    }
-
     /// <summary>Links in the text can be followed; the text keeps no selection.</summary>
-    public class LinkMovementMethod : ScrollingMovementMethod, IMovementMethod
+    public class LinkMovementMethod : Java.Lang.Object, IMovementMethod
     {
-        public static new LinkMovementMethod Instance { get; } = new LinkMovementMethod();
-        void IMovementMethod.Initialize(Android.Widget.TextView widget, ISpannable text) => Selection.RemoveSelection(text);
+        public static IMovementMethod Instance { get; } = new LinkMovementMethod();
+        public void Initialize(Android.Widget.TextView widget, ISpannable text) => Selection.RemoveSelection(text);
     }
 }

@@ -11,7 +11,6 @@ namespace Android.Content.Res
     {
         /// <summary>The app's resources (one table for every context).</summary>
         public static Resources App { get; } = new Resources();
-        public static Resources System => App;
 
         public string GetString(int id)
         {
