@@ -18,6 +18,9 @@ namespace Stubs
             Environment.SetEnvironmentVariable("HOME", DataFolder);
             Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", DataFolder); // .NET's Personal is the XDG documents folder
             Looper ??= new MainLooper();
+            // A fresh device: nothing on screen, in the clipboard or on the home screen.
+            _stack.Clear(); Dialogs.Clear(); Popup = null; Focused = null; KeyboardUp = false; Clipboard = null;
+            _widgets.Clear(); Toasts.Clear(); _toastsTaken = 0; SentIntents.Clear(); _intentsTaken = 0;
         }
     }
 }
