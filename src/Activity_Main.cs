@@ -80,15 +80,20 @@ namespace ruff
             _viewPager = FindViewById<CustomViewPager>(Resource.Id.activity_main_viewPager);
             _viewPager.Adapter = new PagerAdapter(SupportFragmentManager, new AndroidX.Fragment.App.Fragment[] { new Fragment_Settings(), _content, new Fragment_Stash() });
             _viewPager.SetCurrentItem(1, false);
+            // A page restored with the saved state is selected before the toolbar row is laid
+            // out; RecyclerView_Toolbar.init() then shows the navbar itself.
             _viewPager.PageSelected += (s, e) =>
             {
+                // Free users see the toolbar row (the navbar) instead of the ad on page 0 only.
                 if (e.Position == 0)
                 {
-                    Adapter_Toolbar.Instance().Toolbar().ShowNavbar();
+                    ShowToolbar();
+                    Adapter_Toolbar.Instance().Toolbar()?.ShowNavbar();
                 }
                 else
                 {
-                    Adapter_Toolbar.Instance().Toolbar().ShowToolbar();
+                    Adapter_Toolbar.Instance().Toolbar()?.ShowToolbar();
+                    if (!_content.IsKeyboardUp()) ShowAd();
                 }
             };
 

@@ -531,9 +531,9 @@ namespace ruff {
 		//################################/
 
 			try {
-				// Dynamic theming is only shown as ticked when the theme is 1 (system). For every
-				// other theme the box is cleared, whatever is stored.
-				if (Settings_Droid.Instance().Theme() != 1) {
+				// Dynamic theming is only shown as ticked when the theme is the system one. For
+				// every other theme the box is cleared, whatever is stored.
+				if (Settings_Droid.Instance().Theme() != Settings._THEME_SYSTEM) {
 					_cbx_dynamicTheming.Checked = false;
 					return;
 				}
@@ -734,10 +734,10 @@ namespace ruff {
 		//################################/
 
 			try {
-				// 1 is the system theme, 2 dark and 3 less dark. Any other value is shown as
-				// light.
+				// _THEME_SYSTEM (99) is the system theme, 2 dark and 3 less dark. Any other value,
+				// _THEME_LIGHT (1) among them, is shown as light.
 				switch (Settings_Droid.Instance().Theme()) {
-					case 1:
+					case int system when system == Settings._THEME_SYSTEM:
 						_tv_theme.Text = GetString(Resource.String.fragment_settings_theme_system);
 						break;
 					case 2:
@@ -751,10 +751,10 @@ namespace ruff {
 						break;
 				}
 
-				// Any theme other than 1 (system) dims the night-theme block and forces dynamic
+				// Any theme other than the system one dims the night-theme block and forces dynamic
 				// theming off. Once _loaded is true, setting Checked to false here fires the
 				// CheckedChange handler, and that handler toggles the stored setting.
-				if (Settings_Droid.Instance().Theme() != 1) {
+				if (Settings_Droid.Instance().Theme() != Settings._THEME_SYSTEM) {
 					_container_themeNight.Alpha = 0.5f;
 					_cbx_dynamicTheming.Checked = false;
 					_cbx_dynamicTheming.Enabled = false;

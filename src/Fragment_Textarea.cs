@@ -1677,6 +1677,7 @@ namespace ruff
                     if (Activity_Main.Instance().LastAction() == "stash")
                     {
                         ViewModel_Droid.Instance().Db().unstash();
+                        SetAdapter(true);
                     }
 
                     // The last action is cleared so a second tap does not unstash again.

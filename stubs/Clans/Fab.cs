@@ -53,5 +53,12 @@ namespace Clans.Fab
         }
         public FloatingActionButton(Context context, IAttributeSet attrs, int defStyle) : this(context, attrs) { }
         public string LabelText { get; set; }
+
+        /// <summary>A closed menu lays its buttons out hidden again (its onLayout calls hide()).</summary>
+        public override ViewStates Visibility
+        {
+            get => base.Visibility;
+            set => base.Visibility = value == ViewStates.Visible && Parent is FloatingActionMenu m && !m.IsOpened ? ViewStates.Invisible : value;
+        }
     }
 }

@@ -75,7 +75,7 @@ namespace Stubs
             return Looper.Run(() => Create(activityType, intent, null, _stack.Count));
         }
 
-        static Activity Create(Type type, Intent intent, Bundle state, int index)
+        static Activity Create(Type type, Intent intent, Bundle state, int index, Action<Activity> restoreState = null)
         {
             var a = (Activity)Activator.CreateInstance(type);
             a.Intent = intent;
@@ -86,6 +86,8 @@ namespace Stubs
             }
             _stack.Insert(index, a);
             a.PerformCreate(state);
+            a.PerformStart();
+            restoreState?.Invoke(a);
             a.PerformResume();
             return a;
         }
@@ -120,9 +122,17 @@ namespace Stubs
         {
             int i = _stack.IndexOf(a);
             if (i < 0 || a.IsDestroyed) return;
+            // The saved view state: a pager with an id keeps its page, put back after OnStart (onRestoreInstanceState).
+            var pages = Pagers(a.Window.DecorView).Where(p => p.Id != Android.Views.View.NoId).ToDictionary(p => p.Id, p => p.CurrentItem);
             a.PerformDestroy();
             _stack.RemoveAt(i);
-            Create(a.GetType(), a.Intent, new Bundle(), i);
+            Create(a.GetType(), a.Intent, new Bundle(), i, n => { foreach (var p in Pagers(n.Window.DecorView)) if (pages.TryGetValue(p.Id, out int c)) p.SetCurrentItem(c, false); });
+        }
+
+        static IEnumerable<AndroidX.ViewPager.Widget.ViewPager> Pagers(Android.Views.View v)
+        {
+            if (v is AndroidX.ViewPager.Widget.ViewPager p) yield return p;
+            if (v is Android.Views.ViewGroup g) for (int i = 0; i < g.ChildCount; i++) foreach (var c in Pagers(g.GetChildAt(i))) yield return c;
         }
 
         /// <summary>The back key: closes the open dialog if it is cancelable, else goes to the activity on screen.</summary>

@@ -44,7 +44,10 @@ namespace Stubs
         public static int Id(string kind, string name)
         {
             Load();
-            return _ids.TryGetValue((kind.ToLowerInvariant(), name.ToLowerInvariant()), out var id) ? id : 0;
+            if (_ids.TryGetValue((kind.ToLowerInvariant(), name.ToLowerInvariant()), out var id)) return id;
+            // a framework id (android.R.id) as named in XML, e.g. "android:cut", "android:selectAll"
+            var f = kind.ToLowerInvariant() == "id" && name.StartsWith("android:") ? typeof(Android.Resource.Id).GetField(name.Substring(8), BindingFlags.Public | BindingFlags.Static | BindingFlags.IgnoreCase) : null;
+            return f != null ? (int)f.GetValue(null) : 0;
         }
 
         /// <summary>Id of a reference as written in XML: "@+id/x", "@string/y", "@android:id/z" (0 for framework ones).</summary>
@@ -58,7 +61,9 @@ namespace Stubs
         public static (string kind, string name) Name(int id)
         {
             Load();
-            return _names.TryGetValue(id, out var n) ? n : (null, null);
+            if (_names.TryGetValue(id, out var n)) return n;
+            var f = typeof(Android.Resource.Id).GetFields().FirstOrDefault(x => x.IsLiteral && (int)x.GetValue(null) == id);
+            return f != null ? ("id", "android:" + char.ToLowerInvariant(f.Name[0]) + f.Name.Substring(1)) : (null, null);
         }
 
         /// <summary>The XML of a resource file, e.g. Xml("layout", id).</summary>

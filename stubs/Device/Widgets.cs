@@ -70,14 +70,14 @@ namespace Stubs
             return Widgets();
         }
 
-        /// <summary>The placed widgets as the home screen shows them: their visible views (kind, id, text, colour,
+        /// <summary>The placed widgets as the home screen shows them: their layout, their visible views (kind, id, text, colour,
         /// background, disabled) and the items of their collection views.</summary>
         public static List<string> Widgets() => Looper.Run(() =>
         {
             var lines = new List<string>();
             foreach (var w in _widgets.Values)
             {
-                lines.Add("widget " + w.Id + " (" + w.Provider.Name + ")");
+                lines.Add("widget " + w.Id + " (" + w.Provider.Name + ")" + (w.Views != null ? " layout=@layout/" + ResourceMap.Name(w.Views.LayoutId).name : ""));
                 if (w.Views != null) { DescribeWidget(w.Views.Apply(Application.Context, null), 1, lines, w); continue; }
                 // Before its first update the home screen shows the provider's initial layout (from its provider XML).
                 var meta = w.Provider.GetCustomAttributes(typeof(MetaDataAttribute), false).Cast<MetaDataAttribute>().FirstOrDefault(m => m.Name == "android.appwidget.provider");
@@ -102,8 +102,8 @@ namespace Stubs
             if (w.Lists.TryGetValue(v.Id, out var list) && list.factory != null)
                 for (int i = 0; i < list.factory.Count; i++)
                 {
-                    lines.Add(pad + "  item " + i + ":");
                     var item = list.factory.GetViewAt(i);
+                    lines.Add(pad + "  item " + i + ":" + (item != null ? " layout=@layout/" + ResourceMap.Name(item.LayoutId).name : ""));
                     if (item != null) DescribeWidget(item.Apply(Application.Context, null), depth + 2, lines, w);
                 }
         }

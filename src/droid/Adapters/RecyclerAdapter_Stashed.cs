@@ -117,10 +117,10 @@ namespace ruff.droid.Adapters {
 					recyclerView_Item._footer.Visibility = ViewStates.Invisible;
 				else {
 					DateTime today = DateTime.Now.Date;
-					// Days are counted from today's midnight, so a draft from late yesterday gives
+					// Days are counted between calendar dates, so a draft from late yesterday gives
 					// 1, not 0. A future date gives a negative value, which also falls into the
 					// weekday branch.
-					int days_since = today.Subtract(_drafts[recyclerView_Item._index].Date).Days;
+					int days_since = today.Subtract(_drafts[recyclerView_Item._index].Date.Date).Days;
 
                     String lang = "en";
                     try {
@@ -213,6 +213,7 @@ namespace ruff.droid.Adapters {
                 Activity_Main.Instance().Content().SetReadOnly();
 				shared.ViewModels.ViewModel.Instance().UnsetPreppingSniff();
 			}
+			Fragment_Textarea.Instance().SetAdapter(true);
 		}
 
         /// <summary>

@@ -62,7 +62,7 @@ namespace Android.Widget
         {
             const string ns = "http://schemas.android.com/apk/res/android";
             _movement = DefaultMovementMethod;
-            if (DefaultEditable) { Focusable = FocusableInTouchMode = true; _inputType = InputTypes.ClassText | InputTypes.TextFlagMultiLine; }
+            if (DefaultEditable) { Focusable = FocusableInTouchMode = LongClickable = true; _inputType = InputTypes.ClassText | InputTypes.TextFlagMultiLine; }
             string s;
             if ((s = attrs?.GetAttributeValue(ns, "inputType")) != null)
                 InputType = s.Split('|').Select(n => n.Trim()).Aggregate(InputTypes.Null, (t, n) => t | (n.StartsWith("text") ? InputTypes.ClassText : 0)
