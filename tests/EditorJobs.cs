@@ -161,17 +161,18 @@ namespace Tests
         {
             Clear();
             Do("type One two. Three four!\\n\\nFive six? Seven");
-            // From the caret after "Three" (14), each control moves it as its handler says.
-            var moves = new (string id, int caret)[]
+            // Each control moves the caret as its handler says: back from "Seve|n" (35), forward from "Three|" (14).
+            var moves = new (int from, string id, int to)[]
             {
-                ("char_strip_prevnav_1", 9), ("char_strip_prevnav_2", 9), ("char_strip_prevnav_3", 0), ("char_strip_prevnav_4", 0),
-                ("char_strip_nextnav_1", 15), ("char_strip_nextnav_2", 20), ("char_strip_nextnav_3", 22), ("char_strip_nextnav_4", 22),
-                ("char_strip_count_typing_container", 15), ("word_strip_wordcount_container_typing", 13),
+                (35, "char_strip_prevnav_1", 32), (35, "char_strip_prevnav_2", 32), (35, "char_strip_prevnav_3", 22), (35, "char_strip_prevnav_4", 22),
+                (14, "char_strip_nextnav_1", 15), (14, "char_strip_nextnav_2", 20), (14, "char_strip_nextnav_3", 22), (14, "char_strip_nextnav_4", 22),
+                (14, "char_strip_count_typing_container", 15), (14, "word_strip_wordcount_container_typing", 13),
             };
-            foreach (var (id, caret) in moves)
+            foreach (var (from, id, to) in moves)
             {
-                Do("select 14 14", "tap " + id);
-                Assert.True(caret == Caret(), id);
+                OnMain(() => Textarea.SetSelection(from));
+                Do("tap " + id);
+                Assert.True(to == Caret(), id);
             }
 
             Do("keyboard down", "select 14 14", "tap char_strip_count_reading_container");
@@ -203,6 +204,7 @@ namespace Tests
             Device.Stop();
             Billing.AddPurchase(ruff.ViewModels.ViewModel_Droid_Store._IAP_PLUS);
             Program.Launch(Folder);
+            Assert.Null(Line("activity_main_ad"));
             Do("keyboard up", "keyboard down");
             Assert.NotNull(Line("activity_main_toolbar"));
             Assert.Null(Line("activity_main_ad"));

@@ -41,10 +41,12 @@ namespace Tests
             Put("Hello world", 0);
             foreach (var (style, html) in new[] { ("bold", "<b>Hello</b>"), ("italic", "<i>Hello</i>"), ("underline", "<u>Hello</u>"), ("strikethrough", "<span style=\"text-decoration:line-through;\">Hello</span>") })
             {
-                Do("select 0 5", "tap adapter_toolbar_" + style);
+                OnMain(() => Textarea.SetSelection(0, 5));
+                Do("tap adapter_toolbar_" + style);
                 Assert.Equal($"<p dir=\"ltr\">{html} world</p>\n", Program.Html());
                 Assert.Equal(5, Caret());
-                Do("select 0 5", "tap adapter_toolbar_" + style);
+                OnMain(() => Textarea.SetSelection(0, 5));
+                Do("tap adapter_toolbar_" + style);
                 Assert.Equal("<p dir=\"ltr\">Hello world</p>\n", Program.Html());
             }
 
