@@ -53,6 +53,7 @@ namespace ruff
         protected override void OnCreate(Bundle savedInstanceState)
         {
             _instance = this;
+            _recreated = savedInstanceState != null;
 
             // Settings first: the theme and every page read them.
             new Settings_Droid();
@@ -236,7 +237,6 @@ namespace ruff
 
         public void Restart()
         {
-            _recreated = true;
             Recreate();
         }
 

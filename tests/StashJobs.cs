@@ -11,15 +11,8 @@ using Xunit;
 
 namespace Tests
 {
-    public abstract class StashTest : AppTest, IDisposable
+    public abstract class StashTest : AppTest
     {
-        /// <summary>A restart (theme change) leaves a static that a later launch in this process would read.</summary>
-        void IDisposable.Dispose()
-        {
-            Dispose();
-            ruff.Activity_Main._recreated = false;
-        }
-
 
         protected static EditText Textarea => ruff.Activity_Main.Instance().Content().Textarea();
         protected static string Text() => OnMain(() => Textarea.Text);
