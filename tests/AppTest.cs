@@ -2,6 +2,8 @@
 // with the host's commands.
 using System;
 using System.IO;
+using System.Linq;
+using Android.Widget;
 using Stubs;
 
 namespace Tests
@@ -28,6 +30,13 @@ namespace Tests
 
         /// <summary>The visible screen, one view a line.</summary>
         protected static string Screen => string.Join("\n", Program.Screen());
+
+        protected static EditText Textarea => ruff.Activity_Main.Instance().Content().Textarea();
+
+        protected static string Text() => OnMain(() => Textarea.Text);
+
+        /// <summary>The screen line of the first visible view with that id, trimmed; null when none shows.</summary>
+        protected static string Line(string id) => OnMain(() => Program.Screen()).Select(l => l.Trim()).FirstOrDefault(l => l.StartsWith(id + " "));
 
         /// <summary>Runs app code on the main thread.</summary>
         protected static T OnMain<T>(Func<T> f) => Device.Looper.Run(f);

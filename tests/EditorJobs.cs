@@ -9,12 +9,7 @@ namespace Tests
 {
     public class EditorJobs : AppTest
     {
-        internal static EditText Textarea => ruff.Activity_Main.Instance().Content().Textarea();
-        internal static string Text() => OnMain(() => Textarea.Text);
         internal static int Caret() => OnMain(() => Textarea.SelectionStart);
-
-        /// <summary>The screen line of the first visible view with that id, trimmed; null when none shows.</summary>
-        internal static string Line(string id) => OnMain(() => Program.Screen()).Select(l => l.Trim()).FirstOrDefault(l => l.StartsWith(id + " "));
 
         /// <summary>Empties the draft as a user does: select all from the text's menu, then delete.</summary>
         internal static void Clear() => Do("tap textarea", "longtap textarea", "menu android:selectAll", "key del");

@@ -13,13 +13,6 @@ namespace Tests
 {
     public abstract class StashTest : AppTest
     {
-
-        protected static EditText Textarea => ruff.Activity_Main.Instance().Content().Textarea();
-        protected static string Text() => OnMain(() => Textarea.Text);
-
-        /// <summary>The screen line of the first visible view with that id, trimmed; null when none shows.</summary>
-        protected static string Line(string id) => OnMain(() => Program.Screen()).Select(l => l.Trim()).FirstOrDefault(l => l.StartsWith(id + " "));
-
         /// <summary>Replaces the whole draft by typing, then hides the keyboard.</summary>
         protected static void Write(string text) => Do("tap textarea", "select 0 " + OnMain(() => Textarea.Length()), "type " + text, "keyboard down");
 
