@@ -120,10 +120,11 @@ namespace ruff
 
         protected override void OnPause()
         {
-            // The caret is kept for StartupTypeFrom "resume".
+            // The caret is kept for StartupTypeFrom "resume", and the draft as it is on screen.
             try
             {
                 Settings_Droid.Instance().SetCaretPosition(_content.Textarea().SelectionStart);
+                ViewModel_Droid.Instance().DraftHandler().Update();
             }
             catch (Exception) { }
 
@@ -147,6 +148,14 @@ namespace ruff
             _fab.GetChildAt(0).Click += (a, b) =>
             {
                 _fab.Close(true);
+
+                // A full stash takes no more drafts: the stash page shows the warning
+                if (Settings_Droid.Instance().isKennelFull())
+                {
+                    _viewPager.SetCurrentItem(2, true);
+                    return;
+                }
+
                 ViewModel_Droid.Instance().Db().stash();
                 _content.SetLastAction("stash");
                 _content.ShowToast();

@@ -530,6 +530,11 @@ namespace ruff
                         int start         = _textarea.SelectionStart - 1;
                         SpanTypes flags   = SpanTypes.InclusiveInclusive;
 
+                        if (start < 0)
+                        {
+                            start = 0;
+                        }
+
                         _textarea.EditableText.SetSpan(span1, start, _textarea.SelectionStart, flags);
                     }
                     else

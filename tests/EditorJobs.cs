@@ -71,12 +71,16 @@ namespace Tests
             Do("select 0 5", "tap textarea");
             Assert.Equal("adapter_toolbar_bold TextView \"B\"", Line("adapter_toolbar_bold"));
 
+            // Taking the style off changes no text, and is still kept when the app goes.
             Do("tap adapter_toolbar_bold");
             Assert.Equal("<p dir=\"ltr\">Hello world</p>\n", Program.Html());
+            Device.Stop();
+            Program.Launch(Folder);
+            Assert.Equal("<p dir=\"ltr\">Hello world </p>\n", Program.Html());
 
             // At the caret: bold on covers the character before it and what is typed next; off ends it.
-            Do("select 11 11", "tap adapter_toolbar_bold", "type X", "tap adapter_toolbar_bold", "type Y");
-            Assert.Equal("<p dir=\"ltr\">Hello worl<b>dX</b>Y</p>\n", Program.Html());
+            Do("tap textarea", "select 11 11", "tap adapter_toolbar_bold", "type X", "tap adapter_toolbar_bold", "type Y");
+            Assert.Equal("<p dir=\"ltr\">Hello worl<b>dX</b>Y </p>\n", Program.Html());
         }
 
         [Fact]
@@ -130,6 +134,11 @@ namespace Tests
 
             Do("select 0 1", "longtap textarea", "menu android:cut", "select 7 7", "longtap textarea", "menu android:paste");
             Assert.Equal("pastediH", Text());
+
+            // The toolbar paste keeps the text's formatting.
+            Do("select 0 1", "tap adapter_toolbar_bold", "clip Y", "select 3 3", "tap adapter_toolbar_paste");
+            Assert.Equal("<p dir=\"ltr\"><b>p</b>asYtediH</p>\n", Program.Html());
+            Assert.Equal(4, Caret());
         }
 
         [Fact]
@@ -211,6 +220,7 @@ namespace Tests
             Do("panel expanded");
             Assert.NotNull(Line("stashed_header"));
             Assert.Null(Line("textarea_quickActions"));
+            Assert.Null(Line("textarea_settings_link"));
             Assert.EndsWith("disabled", Line("textarea"));
 
             Do("panel collapsed");
@@ -221,6 +231,8 @@ namespace Tests
             Do("tap textarea_settings_link");
             Assert.Equal("activity_main_viewPager CustomViewPager page=0", Line("activity_main_viewPager"));
             Assert.NotNull(Line("adapter_navbar"));
+            Do("page 1");
+            Assert.Equal("activity_main_viewPager CustomViewPager page=1", Line("activity_main_viewPager"));
         }
     }
 }

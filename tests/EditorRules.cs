@@ -66,6 +66,11 @@ namespace Tests
             // Off inside the span: it is cut before the caret and resumes at the next non-space after it.
             Do("select 5 5", "tap adapter_toolbar_bold");
             Assert.Equal("<p dir=\"ltr\"><b>Hell</b>o <b>world</b></p>\n", Program.Html());
+
+            // Strikethrough on at the very start takes in what is typed as well.
+            Put("", 0);
+            Do("tap adapter_toolbar_strikethrough", "type Yo");
+            Assert.Equal("<p dir=\"ltr\"><span style=\"text-decoration:line-through;\">Yo</span></p>\n", Program.Html());
         }
 
         [Fact]

@@ -74,7 +74,9 @@ namespace Tests
 
             // With text in the editor a prompt asks first; cancel leaves everything as it was.
             Do("tap item_title");
-            Assert.Contains("Button \"Replace\"", Screen);
+            Assert.Contains("TextView \"There is text in the editor. Stash it and open this draft, or discard it?\"", Screen);
+            Assert.Contains("Button \"Stash\"", Screen);
+            Assert.Contains("Button \"Discard\"", Screen);
             Do("dialog neutral");
             Assert.Equal("Second", Text());
             Do("tap item_title", "dialog positive");
@@ -111,6 +113,15 @@ namespace Tests
             Assert.NotNull(Line("text_kennelFull"));
             Assert.NotNull(Line("icon_error"));
             Assert.Null(Line("title_stash"));
+
+            // The stash action takes no 11th draft and shows the warning instead.
+            Do("page 1");
+            Write("Eleven");
+            Stash();
+            Assert.Equal("activity_main_viewPager CustomViewPager page=2", Line("activity_main_viewPager"));
+            Assert.Equal("title_kennelFull TextView \"Stash full\"", Line("title_kennelFull"));
+            Assert.Equal(10, Rows().Count(d => d.Stashed));
+            Assert.Equal("<p dir=\"ltr\">Eleven</p>\n", Rows().Single(d => !d.Stashed).Content);
             Do("tap btn_learnMore");
             Assert.Equal("[Activity_Upgrade]", Program.Screen()[0]);
         }

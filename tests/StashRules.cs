@@ -33,7 +33,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Fetch_ByAppendOrIntoAnEmptyEditor_DiscardsTheCurrentDraft()
+        public void Fetch_ByDiscardOrIntoAnEmptyEditor_DiscardsTheCurrentDraft()
         {
             Write("Hello world");
             Stash();

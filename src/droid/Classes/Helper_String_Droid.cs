@@ -12,18 +12,14 @@ namespace ruff.droid.Classes
     public class Helper_String_Droid
     {
         /// <summary>
-        /// Rebuilds the whole text with the string inserted at the selection start, then puts the
-        /// caret right after it. Replacing Text drops any spans and fires the text watchers as a
-        /// full replacement.
+        /// Inserts the string into the editable at the selection start, so the text keeps its
+        /// spans, then puts the caret right after it.
         /// </summary>
         public static void InsertToCurrentPosition(Android.Widget.EditText textarea, string insertStr)
         {
-            string textInTextarea = textarea.Text.ToString();
             int pos = textarea.SelectionStart;
-            System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder(textInTextarea);
-            stringBuilder.Insert(pos, insertStr);
+            textarea.EditableText.Insert(pos, insertStr);
 
-            textarea.Text = stringBuilder.ToString();
             // The caret ends at pos plus the inserted length. For example, inserting "ab" at 5
             // puts it at 7.
             textarea.SetSelection(pos + insertStr.Length);
