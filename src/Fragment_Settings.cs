@@ -493,10 +493,10 @@ namespace ruff {
 				// Any value not listed, including one never set, shows the mono label.
 				switch (Settings_Droid.Instance().Typography()) {
 					case "consolas":
-						_tv_font.Text = GetString(Resource.String.fragment_settings_font_sansSerif);
+						_tv_font.Text = GetString(Resource.String.fragment_settings_font_mono);
 						break;
 					case "roboto":
-						_tv_font.Text = GetString(Resource.String.fragment_settings_font_serif);
+						_tv_font.Text = GetString(Resource.String.fragment_settings_font_sansSerif);
 						break;
 					default:
 						_tv_font.Text = GetString(Resource.String.fragment_settings_font_mono);

@@ -414,12 +414,12 @@ namespace ruff
                                     // ends, so typing there no longer extends it.
                                     if (_textarea.SelectionStart > styleStart && _textarea.SelectionStart < styleEnd)
                                     {
-                                        newSpans.Add(new Tuple<int, int>(styleStart, _textarea.SelectionStart - 1));
+                                        newSpans.Add(new Tuple<int, int>(styleStart, _textarea.SelectionStart));
 
                                         // The second piece begins at the first non-space character
-                                        // after the caret. If only spaces follow, no second piece
+                                        // at or after the caret. If only spaces follow, no second piece
                                         // is created.
-                                        for (int ii = _textarea.SelectionStart + 1; ii < _textarea.Length(); ii++)
+                                        for (int ii = _textarea.SelectionStart; ii < _textarea.Length(); ii++)
                                         {
                                             if (_textarea.Text[ii] != ' ')
                                             {
@@ -491,9 +491,9 @@ namespace ruff
 
                                     if (_textarea.SelectionStart > styleStart && _textarea.SelectionStart < styleEnd)
                                     {
-                                        newSpans.Add(new Tuple<int, int>(styleStart, _textarea.SelectionStart - 1));
+                                        newSpans.Add(new Tuple<int, int>(styleStart, _textarea.SelectionStart));
 
-                                        for (int ii = _textarea.SelectionStart + 1; ii < _textarea.Length(); ii++)
+                                        for (int ii = _textarea.SelectionStart; ii < _textarea.Length(); ii++)
                                         {
                                             if (_textarea.Text[ii] != ' ')
                                             {
@@ -557,9 +557,9 @@ namespace ruff
 
                                     if (_textarea.SelectionStart > styleStart && _textarea.SelectionStart < styleEnd)
                                     {
-                                        newSpans.Add(new Tuple<int, int>(styleStart, _textarea.SelectionStart - 1));
+                                        newSpans.Add(new Tuple<int, int>(styleStart, _textarea.SelectionStart));
 
-                                        for (int ii = _textarea.SelectionStart + 1; ii < _textarea.Length(); ii++)
+                                        for (int ii = _textarea.SelectionStart; ii < _textarea.Length(); ii++)
                                         {
                                             if (_textarea.Text[ii] != ' ')
                                             {
@@ -639,9 +639,9 @@ namespace ruff
 
                                 if (_textarea.SelectionStart > styleStart && _textarea.SelectionStart < styleEnd)
                                 {
-                                    newSpans.Add(new Tuple<int, int>(styleStart, _textarea.SelectionStart - 1));
+                                    newSpans.Add(new Tuple<int, int>(styleStart, _textarea.SelectionStart));
 
-                                    for (int ii = _textarea.SelectionStart + 1; ii < _textarea.Length(); ii++)
+                                    for (int ii = _textarea.SelectionStart; ii < _textarea.Length(); ii++)
                                     {
                                         if (_textarea.Text[ii] != ' ')
                                         {
@@ -2854,9 +2854,11 @@ namespace ruff
                                                         number3text += " ";
                                                     }
 
-                                                    // Construct now and apply
+                                                    // Construct now and apply. The line's marker
+                                                    // still holds the number before the increment,
+                                                    // so "9. " is replaced by "10. " and its text stays.
                                                     builder = new SpannableStringBuilder(builder);
-                                                    builder.Replace(i, i + number3text.Length, number3text);
+                                                    builder.Replace(i, i + number3text.Length - number3.ToString().Length + (number3 - 1).ToString().Length, number3text);
 
                                                     _sBuilder = builder;
                                                     _selectionStart = x;
@@ -3044,7 +3046,7 @@ namespace ruff
                             _magicShowActive = false;
                         }
 
-                        ViewModel_Toolbar_Droid.Toolbar().UpdatePasteRedoUndoAlphas();
+                        ViewModel_Toolbar_Droid.Toolbar()?.UpdatePasteRedoUndoAlphas();
 
                         // Large paste into an empty draft: redraw and go to the top
                         if (_previousLength == 0 && count >= 100)

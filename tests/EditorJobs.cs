@@ -68,7 +68,8 @@ namespace Tests
             // Selecting plain text dims the button, selecting bold text lights it.
             Do("select 6 11", "tap textarea");
             Assert.Equal("adapter_toolbar_bold TextView \"B\" alpha=0.5", Line("adapter_toolbar_bold"));
-            Do("select 0 5", "tap textarea");
+            // A selection that moves only one end is read again.
+            Do("select 0 11", "tap textarea");
             Assert.Equal("adapter_toolbar_bold TextView \"B\"", Line("adapter_toolbar_bold"));
 
             // Taking the style off changes no text, and is still kept when the app goes.

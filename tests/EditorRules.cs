@@ -63,9 +63,9 @@ namespace Tests
             Do("tap adapter_toolbar_bold", "type Hello world");
             Assert.Equal("<p dir=\"ltr\"><b>Hello world</b></p>\n", Program.Html());
 
-            // Off inside the span: it is cut before the caret and resumes at the next non-space after it.
+            // Off inside the span: it is cut at the caret and resumes at the next non-space.
             Do("select 5 5", "tap adapter_toolbar_bold");
-            Assert.Equal("<p dir=\"ltr\"><b>Hell</b>o <b>world</b></p>\n", Program.Html());
+            Assert.Equal("<p dir=\"ltr\"><b>Hello</b> <b>world</b></p>\n", Program.Html());
 
             // Strikethrough on at the very start takes in what is typed as well.
             Put("", 0);
@@ -83,6 +83,8 @@ namespace Tests
             Assert.Equal(13, Caret());
             // An insert renumbers the items below.
             Assert.Equal("1. a\n2. \n3. b", Enter("1. a\n2. b", 4));
+            string nine = string.Join("\n", Enumerable.Range(1, 9).Select(n => n + ". " + (char)('a' + n - 1)));
+            Assert.Equal(nine.Replace("9. i", "9. \n10. i"), Enter(nine, 39));
             // Not continued: heading numbers, numbers out of sequence or not from 1, plain text.
             Assert.Equal("- x\n1: a\n", Enter("- x\n1: a", 8));
             Assert.Equal("1. a\n3. b\n", Enter("1. a\n3. b", 9));
@@ -170,6 +172,16 @@ namespace Tests
             Assert.EndsWith("/112/< 1 minute", Stats(Words(112)));
             Assert.EndsWith("/113/1 minute", Stats(Words(113)));
             Assert.EndsWith("/338/2 minutes", Stats(Words(338)));
+
+            // In Chinese each character counts, less the spaces between pieces.
+            var culture = OnMain(() => System.Globalization.CultureInfo.CurrentCulture);
+            OnMain(() => System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("zh-CN"));
+            try
+            {
+                Assert.Equal("0/0/-", Stats(""));
+                Assert.Equal("5/4/< 1 minute", Stats("你好 世界"));
+            }
+            finally { OnMain(() => System.Globalization.CultureInfo.CurrentCulture = culture); }
         }
 
         static string Words(int n) => string.Join(" ", Enumerable.Repeat("word", n));

@@ -178,6 +178,11 @@ namespace Tests
             Assert.Equal("dark", Settings._CS);
             Assert.Equal("settings_theme TextView \"Dark\"", Line("settings_theme"));
             Assert.Equal("settings_cbx_dynamicTheming CheckBox \"Night theme\" disabled", Line("settings_cbx_dynamicTheming"));
+
+            Do("tap settings_textFont", "menu font_sans");
+            Assert.Equal("settings_textFont TextView \"Sans serif\"", Line("settings_textFont"));
+            Do("tap settings_textFont", "menu font_mono");
+            Assert.Equal("settings_textFont TextView \"Mono\"", Line("settings_textFont"));
         }
 
         [Fact]

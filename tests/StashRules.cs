@@ -81,7 +81,7 @@ namespace Tests
             DateTime now = DateTime.Now, lateYesterday = now.Date.AddMinutes(-1), threeDays = now.Date.AddDays(-3).AddHours(9), month = now.AddDays(-30);
             Relaunch(("0123456789", now), (new string('a', 300), lateYesterday), ("x", threeDays), ("y", month));
             var drafts = OnMain(() => Db.selectStashed());
-            Assert.Equal(new[] { "012345678", new string('a', 239), "", "" }, drafts.Select(d => d._preview));
+            Assert.Equal(new[] { "0123456789", new string('a', 239), "x", "y" }, drafts.Select(d => d._preview));
             Assert.Equal(new[] { "Today", "Yesterday", threeDays.ToString("dddd").Substring(0, 3), month.ToString("MMMM dd") }, drafts.Select(d => d._date));
             Assert.Equal("11:59 pm", drafts[1]._time);
             Assert.Equal(4, Db.NumStashed());

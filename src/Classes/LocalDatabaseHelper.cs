@@ -25,8 +25,7 @@ namespace ruff.Classes
 		    createDb ();
 	    }
 	    /// <summary>
-	    /// Each read opens a new connection to the same file; callers that do not dispose it leave
-	    /// it open.
+	    /// Each read opens a new connection to the same file; callers dispose it when done.
 	    /// </summary>
 	    protected static SQLiteConnection _dbConnection {
 		    get {
@@ -42,8 +41,7 @@ namespace ruff.Classes
 			try {
 				using (_db = _dbConnection) {
 						string sql = @"SELECT name FROM sqlite_master WHERE type='table' AND name='Draft'";
-					// This check opens a second connection that is never disposed.
-					string existsTable = _dbConnection.ExecuteScalar <string> (sql);
+					string existsTable = _db.ExecuteScalar <string> (sql);
 		    	// A null result means no table named Draft exists yet.
 		    	if (existsTable == null)
 				    _db.CreateTable<Draft>();
@@ -76,7 +74,7 @@ namespace ruff.Classes
 	    
 	    public Draft select ()
 	    {
-		    SQLiteConnection _db = _dbConnection;
+		    using SQLiteConnection _db = _dbConnection;
 		    TableQuery<Draft> Drafts = _db.Table<Draft> ();
 		    // First() throws when every draft is stashed or the table is empty.
 		    return (from b in Drafts where b.Stashed == false orderby b.Date descending select b).Select(draft => draft).First ();
@@ -84,7 +82,7 @@ namespace ruff.Classes
 	    
 	    public Draft select (int index)
 	    {
-		    SQLiteConnection _db = _dbConnection;
+		    using SQLiteConnection _db = _dbConnection;
 		    TableQuery<Draft> Drafts = _db.Table<Draft> ();
 		    // Single() throws when no draft, or more than one, has this id.
 		    return Drafts.Where(b => b.Id == index).Select(draft => draft).Single();
@@ -92,7 +90,7 @@ namespace ruff.Classes
 	    
 	    public List<Draft> selectAll ()
 	    {
-		    SQLiteConnection _db = _dbConnection;
+		    using SQLiteConnection _db = _dbConnection;
 		    TableQuery<Draft> Drafts = _db.Table<Draft> ();
 		    List<Draft> _Drafts = (from a in Drafts orderby a.Date descending select a).Select(draft => draft).ToList ();
 		    
@@ -102,7 +100,7 @@ namespace ruff.Classes
 	    public List<Draft> selectStashed ()
 	    {
 			try {
-				SQLiteConnection _db = _dbConnection;
+				using SQLiteConnection _db = _dbConnection;
 				TableQuery<Draft> Drafts = _db.Table<Draft> ();
 				List<Draft> _Drafts = (from a in Drafts where a.Stashed == true
 							orderby a.Date descending select a).Select(draft => draft).ToList ();
@@ -114,9 +112,9 @@ namespace ruff.Classes
 						if (_draft.Content.Length == 0) {
 							_draft._preview = "";
 						} else if (_draft.Content.Length < 240) {
-							// Drafts under 240 characters lose their last character in the
-							// preview; longer ones are cut to 239.
-							_draft._preview = _draft.Content.Substring (0, _draft.Content.Length - 1);
+							// Drafts under 240 characters keep their whole text in the preview;
+							// longer ones are cut to 239.
+							_draft._preview = _draft.Content.Substring (0, _draft.Content.Length);
 						} else {
 							_draft._preview = _draft.Content.Substring (0, 239);
 						}

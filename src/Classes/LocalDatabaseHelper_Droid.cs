@@ -24,7 +24,7 @@ namespace ruff.Classes
 	    
 	    public string exportPlainText () {
 	    	try {
-				SQLiteConnection _db = _dbConnection;
+				using SQLiteConnection _db = _dbConnection;
 				TableQuery<Draft> Drafts = _db.Table<Draft> ();
 				List<Draft> _Drafts = (from a in Drafts orderby a.Date descending select a).ToList ();
 	    		string text = "";
@@ -209,7 +209,7 @@ namespace ruff.Classes
         
         public List<Draft> selectStashed () {
         	try {
-				SQLiteConnection _db = _dbConnection;
+				using SQLiteConnection _db = _dbConnection;
 				TableQuery<Draft> Drafts = _db.Table<Draft> ();
 				List<Draft> _Drafts = (from a in Drafts where a.Stashed == true orderby a.Date descending select a).ToList ();
 				
@@ -217,12 +217,12 @@ namespace ruff.Classes
 				
 				try {
 					foreach (var _draft in _Drafts) {
-						// Previews are cut to at most 239 characters; a shorter one drops its last
-						// character, so a 10-character draft shows 9.
+						// Previews are cut to at most 239 characters; a shorter one is kept
+						// whole, so a 10-character draft shows 10.
 						if (_draft.Content.Length == 0) {
 							_draft._preview = "";
 						} else if (_draft.Content.Length < 240) {
-							_draft._preview = _draft.Content.Substring (0, _draft.Content.Length - 1);
+							_draft._preview = _draft.Content.Substring (0, _draft.Content.Length);
 						} else {
 							_draft._preview = _draft.Content.Substring (0, 239);
 						}

@@ -19,6 +19,7 @@ namespace ruff.ViewModels
         bool _operation_in_progress = false;
         IFile _file;
         private string _content;
+        private string _pending;
 
         public ViewModel_File()
         {
@@ -53,12 +54,11 @@ namespace ruff.ViewModels
                 IFolder folder = PCLStorage.FileSystem.Current.LocalStorage;
                 IFile file = await folder.CreateFileAsync("ruff.backup.txt", CreationCollisionOption.OpenIfExists);
 
-                // _file now points at the backup, so later Update calls write to ruff.backup.txt
-                // until Load or Create runs again.
-                _file = file;
+                // The backup is kept in _backup, so later Update calls still write to ruff.txt.
+                _backup = file;
 
                 //init file
-                await _file.WriteAllTextAsync(ViewModel_Droid.Instance().Db().exportPlainText());
+                await _backup.WriteAllTextAsync(ViewModel_Droid.Instance().Db().exportPlainText());
 
                 return true;
             }
@@ -110,19 +110,25 @@ namespace ruff.ViewModels
         }
 
         /// <summary>
-        /// async void: callers cannot await it and a failure is swallowed below.
+        /// Returns false when the write fails.
         /// </summary>
-        public async void Update(string contents)
+        public async Task<bool> Update(string contents)
         {
             try
             {
-                // A call that arrives while a write is in progress is dropped, not queued, so that
-                // text is saved only by a later call.
+                // A call that arrives while a write is in progress leaves its text in _pending,
+                // and the running call writes it next, so the newest text is always saved.
+                _pending = contents;
                 if (!_operation_in_progress)
                 {
                     _operation_in_progress = true;
 
-                    await _file.WriteAllTextAsync(contents);
+                    while (_pending != null)
+                    {
+                        contents = _pending;
+                        _pending = null;
+                        await _file.WriteAllTextAsync(contents);
+                    }
 
                     _operation_in_progress = false;
 
@@ -134,10 +140,13 @@ namespace ruff.ViewModels
                         _backup = backup;
                     }
                 }
+
+                return true;
             }
             catch (Exception exc)
             {
-                
+                _operation_in_progress = false;
+                return false;
             }
         }
 

@@ -50,11 +50,11 @@ namespace ruff.Widgets
             // they still hold the previous state.
             ScrollEventHandler(this, new CustomScrollEventArgs {l = l,t = t,oldl = oldl,oldt = oldt});
 
-            // Reaching the top sets _isTop but leaves _isBottom as it was, so both flags can read
-            // true when the content is shorter than the view.
+            // Reaching the top sets _isTop and clears _isBottom.
             if (t == 0)
             {
                 _isTop = true;
+                _isBottom = false;
                 _wentTopAt = DateTime.Now;
             }
             else

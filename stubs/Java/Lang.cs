@@ -35,6 +35,8 @@ namespace Java.Lang
         public int Length() => _value.Length;
         public ICharSequence SubSequenceFormatted(int start, int end) => new String(_value.Substring(start, end - start));
         public override string ToString() => _value;
+        /// <summary>Java's hashCode: s[0]*31^(n-1) + ... + s[n-1], the same in every process.</summary>
+        public override int GetHashCode() { int h = 0; foreach (char c in _value) h = unchecked(31 * h + c); return h; }
         public IEnumerator<char> GetEnumerator() => _value.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }

@@ -131,9 +131,8 @@ namespace ruff.droid.Adapters
                 int limit = 140;
                 if (draft.Content.Length<limit) { limit = draft.Content.Length; }
                 string text = draft.Content.Substring(0, limit);
-                // The ellipsis is added whenever the cut length stays at 140, so content of
-                // exactly 140 characters gets "..." even though nothing was cut.
-                if (limit == 140) { text += "..."; }
+                // The ellipsis is added only when the content was cut.
+                if (draft.Content.Length > 140) { text += "..."; }
                 // Content not starting with '<' is treated as plain text and wrapped into HTML, so
                 // the FromHtml call below handles both stored forms the same way.
                 if (!text.StartsWith('<')) { text = Html.ToHtml(new SpannableString(text)); }
@@ -274,9 +273,9 @@ namespace ruff.droid.Adapters
                                 // text/plain, with the HTML carried in the extra below.
                                 intent.SetType("text/plain");
                                 string html = ListAdapter_StashedDrafts.Instance()._drafts[_selectedIndex].Content;
-                                // The plain-text extra comes from the editor's current text, while
-                                // the HTML extra comes from the selected draft.
-                                intent.PutExtra(Intent.ExtraText, Fragment_Textarea.Instance().Textarea().Text);
+                                // Both extras come from the selected draft: the plain text is its
+                                // HTML parsed.
+                                intent.PutExtra(Intent.ExtraText, new SpannableStringBuilder(Html.FromHtml(html)).ToString());
                                 intent.PutExtra(Intent.ExtraHtmlText, html);
                                 Activity_Main.Instance().StartActivity(Intent.CreateChooser(intent, Activity_Main.Instance().GetString(Resource.String.str_Share)));
                             }

@@ -73,18 +73,17 @@ namespace ruff.droid.Adapters {
         // Replace a View.
         public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position) {
             try {
-                // Each holder is bound once: _loaded stays true, so a later bind at this position
-                // returns early. This relies on _views holding one holder per adapter position in
-                // creation order.
-                if (_views[position] != null && ((RecyclerView_Item)_views[position])._loaded)
-					return;
-
-                RecyclerView_Item recyclerView_Item = _views[position] as RecyclerView_Item;
+                // A recycled holder is bound again for its new position. Its handlers are taken off
+                // before they are added, so each is attached once.
+                RecyclerView_Item recyclerView_Item = holder as RecyclerView_Item;
                 recyclerView_Item._loaded = true;
-                recyclerView_Item._index = holder.AdapterPosition;
+                recyclerView_Item._index = position;
 
+                recyclerView_Item._view.Click -= Item_Click;
                 recyclerView_Item._view.Click += Item_Click;
+                recyclerView_Item._view.LongClick -= Item_Hold;
                 recyclerView_Item._view.LongClick += Item_Hold;
+                recyclerView_Item._footer.Click -= Item_Hold;
 
                 // The preview is cut at 180 characters. A longer draft keeps growing until the
                 // next space and then gets "...". So a 300-character draft with a space at index
@@ -116,6 +115,7 @@ namespace ruff.droid.Adapters {
 				if (!Settings_Droid.Instance().isPlusUser() && (position + 1) == _drafts.Count)
 					recyclerView_Item._footer.Visibility = ViewStates.Invisible;
 				else {
+					recyclerView_Item._footer.Visibility = ViewStates.Visible;
 					DateTime today = DateTime.Now.Date;
 					// Days are counted between calendar dates, so a draft from late yesterday gives
 					// 1, not 0. A future date gives a negative value, which also falls into the
@@ -254,22 +254,18 @@ namespace ruff.droid.Adapters {
         private void Item_Click(object sender, EventArgs e) {
             try
             {
-				// Get view index
-				int i = 0;
-				// The tapped view is matched by reference against every stored holder. The last
-				// match wins. If nothing matches, the index from the previous tap stays in place,
-				// since it is never reset to -1 here.
+				// Get the draft index bound to the tapped holder. If nothing matches, the index
+				// stays -1 and the tap does nothing.
+				_selectedIndex = -1;
 				foreach (RecyclerView_Item item in _views) {
 					if (item._view == (View)sender)
-						_selectedIndex = i;
-					i++;
+						_selectedIndex = item._index;
 				}
                 if (_selectedIndex < 0) return;
 
-				// For free users the last holder is the upgrade card, so tapping it opens the
-				// upgrade screen instead of loading a draft. This compares against _views.Count,
-				// which matches the draft count only while one holder exists per item.
-				if (!Settings_Droid.Instance().isPlusUser() && _selectedIndex + 1 == _views.Count)
+				// For free users the last draft is the upgrade card, so tapping it opens the
+				// upgrade screen instead of loading a draft.
+				if (!Settings_Droid.Instance().isPlusUser() && _selectedIndex + 1 == _drafts.Count)
 					Fragment_Textarea.Instance().GoToUpgradeScreen();
 				else {
                     // If there is text in the textarea prompt a dialog
@@ -290,19 +286,21 @@ namespace ruff.droid.Adapters {
 				// allows the next one.
 				if (_popup != null) return;
 
-				// Get view index
-				int i = 0;
+				// Get the pressed holder and its draft index
+				RecyclerView_Item pressed = null;
+				_selectedIndex = -1;
 				foreach (RecyclerView_Item item in _views) {
-					if (item._view == (View)sender || item._footer == (View)sender)
-						_selectedIndex = i;
-					i++;
+					if (item._view == (View)sender || item._footer == (View)sender) {
+						pressed = item;
+						_selectedIndex = item._index;
+					}
 				}
                 if (_selectedIndex < 0) return;
 
-				if (!Settings_Droid.Instance().isPlusUser() && _selectedIndex + 1 == _views.Count)
+				if (!Settings_Droid.Instance().isPlusUser() && _selectedIndex + 1 == _drafts.Count)
 					Fragment_Textarea.Instance().GoToUpgradeScreen();
 				else {
-					RecyclerView_Item item = (RecyclerView_Item)_views[_selectedIndex];
+					RecyclerView_Item item = pressed;
 
 					// create the popup menu
 					Android.Views.View anchor_view = Fragment_Textarea.Instance()._recyclerView.GetChildAt(_selectedIndex);
@@ -467,8 +465,7 @@ namespace ruff.droid.Adapters {
 		}
 
 		/// <summary>
-		/// Holds one card's views. _index is the adapter position recorded at its first bind, and
-		/// _loaded blocks any rebinding.
+		/// Holds one card's views. _index is the adapter position of its latest bind.
 		/// </summary>
 		public class RecyclerView_Item : AndroidX.RecyclerView.Widget.RecyclerView.ViewHolder {
 			public View _view { get; set; }

@@ -342,9 +342,8 @@ namespace ruff.droid.Adapters
 					int selectionStart = Fragment_Textarea.Instance().Textarea().SelectionStart;
 					int selectionEnd = Fragment_Textarea.Instance().Textarea().SelectionEnd;
 
-					// Both ends must differ from the cached range. A selection that changes only
-					// one end keeps the old button state.
-					if(selectionStart != _start && selectionEnd != _end)
+					// The buttons are recomputed when either end differs from the cached range.
+					if(selectionStart != _start || selectionEnd != _end)
 					{
 						UpdateAlpha(selectionStart, selectionEnd);
 

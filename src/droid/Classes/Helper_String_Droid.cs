@@ -75,8 +75,8 @@ namespace ruff.droid.Classes
         /// </summary>
         public static int GetNumWords(string content)
         {
-            // For Chinese the count starts from characters, not pieces. For example, "ab cd" gives
-            // 5 - 0 - 2 = 3.
+            // For Chinese the count starts from characters, not pieces, and the spaces between
+            // pieces are taken off. For example, "ab cd" gives 5 - 0 - 1 = 4.
             if (GetLanguage() == "zh")
             {
                 string s1 = content.Replace("\n", " ");
@@ -91,14 +91,13 @@ namespace ruff.droid.Classes
                         num--;
                     }
                 }
+                num -= words.Length - 1;
                 if (num < 0)
                 {
                     num = 0;
                 }
 
-                // The clamp at zero runs before the subtraction, so this result can still be
-                // negative.
-                return (num - words.Length);
+                return num;
 
             }
             else

@@ -159,9 +159,8 @@ namespace ruff.droid.Classes
                 text.Replace(start, end, edit.mmAfter);
                 mIsUndoOrRedo = false;
 
-                // This uses end, which is start plus the length of the old text, plus the length
-                // of the new text. So it is not the same as selectPostion.
-                _pos_postOp = end + edit.mmAfter.Length();
+                // After a redo, the caret goes to the end of the new text, as selectPostion below.
+                _pos_postOp = start + edit.mmAfter.Length();
 
                 int selectPostion = -1;
                 if (edit.mmAfter == null)
@@ -185,8 +184,8 @@ namespace ruff.droid.Classes
         public void storePersistentState(ISharedPreferencesEditor editor, string prefix)
         {
             // The hash of the current text is saved so the restore can tell whether the text
-            // changed in the meantime.
-            editor.PutString(prefix + ".hash", Java.Lang.String.ValueOf(mTextView.Text.ToString().GetHashCode()));
+            // changed in the meantime. Java's string hash stays the same from one process to the next.
+            editor.PutString(prefix + ".hash", Java.Lang.String.ValueOf(new Java.Lang.String(mTextView.Text.ToString()).GetHashCode()));
             editor.PutInt(prefix + ".maxSize", mEditHistory.mmMaxHistorySize);
             editor.PutInt(prefix + ".position", mEditHistory.mmPosition);
             editor.PutInt(prefix + ".size", mEditHistory.mmHistory.Count());
@@ -225,7 +224,7 @@ namespace ruff.droid.Classes
             {
                 return true;
             }
-            if (Java.Lang.Integer.ValueOf(hash).IntValue() != mTextView.Text.ToString().GetHashCode())
+            if (Java.Lang.Integer.ValueOf(hash).IntValue() != new Java.Lang.String(mTextView.Text.ToString()).GetHashCode())
             {
                 return false;
             }

@@ -325,6 +325,7 @@ namespace ruff.droid.Models
 		public void SetThemeSystem()
 		{
 			Xamarin.Essentials.Preferences.Set("theme", _THEME_SYSTEM);
+			_theme = _THEME_SYSTEM;
 			shared.Models.Settings._CS = Helper_Colour_Droid.GetSystemTheme();
 		}
 

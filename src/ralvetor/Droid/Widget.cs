@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
 using Android.Util;
@@ -298,11 +299,10 @@ namespace ralvetor.Droid
             }
 
             /// <summary>
-            /// Declared async void, so the constructor and OnDataSetChanged return before any
-            /// awaited winit finishes; when a new view model has to be initialised, the list may
-            /// still be empty or stale when Count and GetViewAt are next read.
+            /// Returns a task, so OnDataSetChanged can wait for the draft before the launcher
+            /// reads Count and GetViewAt.
             /// </summary>
-            public async void populateListItem()
+            public async Task populateListItem()
             {
                 try
                 {
@@ -322,10 +322,9 @@ namespace ralvetor.Droid
                     for (int i = 0; i < 1; ++i)
                     {
                         ListItem listItem = new ListItem();
-                        // Reads the draft through Widget._viewModel, not the _viewModel set just
-                        // above, so it depends on Widget.OnUpdate having already assigned that
-                        // field; if it is still null the catch asks every widget to update again.
-                        listItem._content = Widget._viewModel.Draft().Content;
+                        // Reads the draft through the _viewModel set just above, so the list does
+                        // not depend on Widget.OnUpdate having run first.
+                        listItem._content = _viewModel.Draft().Content;
 
                         Android.Util.Log.Info("ruff.widget", "Content updated");
                         listItemList.Add(listItem);
@@ -471,7 +470,7 @@ namespace ralvetor.Droid
             /// </summary>
             public void OnDataSetChanged()
             {
-                populateListItem();
+                populateListItem().Wait();
             }
 
             public void OnDestroy()
