@@ -114,7 +114,7 @@ namespace ruff.Classes
 						} else if (_draft.Content.Length < 240) {
 							// Drafts under 240 characters keep their whole text in the preview;
 							// longer ones are cut to 239.
-							_draft._preview = _draft.Content.Substring (0, _draft.Content.Length);
+							_draft._preview = _draft.Content;
 						} else {
 							_draft._preview = _draft.Content.Substring (0, 239);
 						}

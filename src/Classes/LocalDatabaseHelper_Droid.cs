@@ -222,7 +222,7 @@ namespace ruff.Classes
 						if (_draft.Content.Length == 0) {
 							_draft._preview = "";
 						} else if (_draft.Content.Length < 240) {
-							_draft._preview = _draft.Content.Substring (0, _draft.Content.Length);
+							_draft._preview = _draft.Content;
 						} else {
 							_draft._preview = _draft.Content.Substring (0, 239);
 						}
