@@ -1034,7 +1034,7 @@ namespace ruff {
 					// be loaded. On older versions, or if binding fails, the whole font row is
 					// hidden. _tv_font then stays null, which is why its Click handler is
 					// null-checked.
-					if ((int) Build.VERSION.SdkInt >= 26) {
+					if (Build.VERSION.SdkInt >= BuildVersionCodes.O) {
 						_tv_font 							= _view.FindViewById <TextView>(Resource.Id.settings_textFont);
 						_tv_font.PaintFlags					= PaintFlags.UnderlineText;
 					}
@@ -1063,7 +1063,7 @@ namespace ruff {
 						try {
 							// Resources.GetFont needs API 26. Below that, the weight buttons keep
 							// their default typeface.
-							if ((int) Build.VERSION.SdkInt >= 26) {
+							if (Build.VERSION.SdkInt >= BuildVersionCodes.O) {
 								_btn_textWeightLight.SetTypeface(Activity_Main.Instance().Resources.GetFont(Resource.Font.sourceSansPro_light), TypefaceStyle.Normal);
 								_btn_textWeightRegular.SetTypeface(Activity_Main.Instance().Resources.GetFont(Resource.Font.sourceSansPro_regular), TypefaceStyle.Normal);
 								_btn_textWeightBold.SetTypeface(Activity_Main.Instance().Resources.GetFont(Resource.Font.sourceSansPro_bold), TypefaceStyle.Normal);

@@ -298,7 +298,7 @@ namespace ruff.droid.Adapters
                                     // Getting a font resource and restyling the dialog run only on
                                     // API 26 and above. Older devices keep the default dialog
                                     // look.
-                                    if ((int) Build.VERSION.SdkInt>=26)
+                                    if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
                                     {
                                         Typeface latolight = ResourcesCompat.GetFont(Activity_Main.Instance(), Resource.Font.latolight);
                                         messageView.SetTypeface(latolight, TypefaceStyle.Normal);
@@ -354,7 +354,7 @@ namespace ruff.droid.Adapters
                                 TextView positive = (TextView)dialog.FindViewById(Android.Resource.Id.Button1);
                                 TextView neutral = (TextView)dialog.FindViewById(Android.Resource.Id.Button3);
                                 positive.SetTextColor(Convertor_Colour_Droid.convert( ruff.Droid.Classes.Helper_Colour_Droid.GetBackground("accent") ));
-                                if ((int) Build.VERSION.SdkInt>=26)
+                                if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
                                 {
                                     Typeface latoregular = ResourcesCompat.GetFont(Activity_Main.Instance(), Resource.Font.latoregular);
                                     positive.SetTypeface(latoregular, TypefaceStyle.Normal);

@@ -240,7 +240,7 @@ namespace ruff.droid.Adapters {
             neutralText.SetTextColor(Convertor_Colour_Droid.convert(Helper_Colour_Droid.GetText("subtle")));
             // Custom fonts are only loaded through ResourcesCompat on API 26 and later. Older
             // devices keep only the colour changes.
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 26) {
+            if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.O) {
 				Android.Graphics.Typeface tf = ResourcesCompat.GetFont(Activity_Main.Instance(), Resource.Font.googlesans_regular);
                 alertDialog.SetTypeface(tf, Android.Graphics.TypefaceStyle.Normal);
                 alertDialog.SetLineSpacing(1.0f, 1.2f);
@@ -399,7 +399,7 @@ namespace ruff.droid.Adapters {
                                 TextView neutralText = (TextView)dialog.FindViewById(Android.Resource.Id.Button3);
 								positiveText.SetTextColor(Convertor_Colour_Droid.convert(Helper_Colour_Droid.GetText()));
 								neutralText.SetTextColor(Convertor_Colour_Droid.convert(Helper_Colour_Droid.GetText("subtle")));
-                                if ((int)Android.OS.Build.VERSION.SdkInt >= 26) {
+                                if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.O) {
                                     Android.Graphics.Typeface tf = ResourcesCompat.GetFont(Activity_Main.Instance(), Resource.Font.googlesans_regular);
 									positiveText.SetTypeface(tf, Android.Graphics.TypefaceStyle.Normal);
 									neutralText.SetTypeface(tf, Android.Graphics.TypefaceStyle.Normal);

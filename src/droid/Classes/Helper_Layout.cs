@@ -49,7 +49,7 @@ namespace ruff.droid.Classes
             try
             {
                 // Below API 26 the menu titles keep the default font.
-                if((int)Android.OS.Build.VERSION.SdkInt < 26)
+                if(Android.OS.Build.VERSION.SdkInt < Android.OS.BuildVersionCodes.O)
                 {
                     return;
                 }
@@ -80,7 +80,7 @@ namespace ruff.droid.Classes
         {
             try
             {
-                if ((int)Android.OS.Build.VERSION.SdkInt < 26)
+                if (Android.OS.Build.VERSION.SdkInt < Android.OS.BuildVersionCodes.O)
                 {
                     return;
                 }
@@ -116,7 +116,7 @@ namespace ruff.droid.Classes
         {
             try
             {
-                if ((int)Android.OS.Build.VERSION.SdkInt < 26)
+                if (Android.OS.Build.VERSION.SdkInt < Android.OS.BuildVersionCodes.O)
                 {
                     return;
                 }

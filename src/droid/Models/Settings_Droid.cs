@@ -488,7 +488,7 @@ namespace ruff.droid.Models
 				{
 					// Custom font resources are used only from API 26 on; older devices default to
 					// the system sans-serif family.
-					if ((int)Build.VERSION.SdkInt >= 26)
+					if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
 					{
 						if (Helper_String_Droid.IsLanguageCyrillic())
 						{

@@ -67,7 +67,7 @@ namespace ralvetor.Droid
                     // Custom fonts are only chosen from API 26 on, and only for a typography other
                     // than "roboto"; every other value besides "consolas" falls to the sourcecode
                     // layout. If reading settings throws, the plain layout is used.
-                    if ((int)Android.OS.Build.VERSION.SdkInt >= 26 && !ruff.droid.Models.Settings_Droid.Instance().Typography().Equals("roboto"))
+                    if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.O && !ruff.droid.Models.Settings_Droid.Instance().Typography().Equals("roboto"))
                     {
                         if (ruff.droid.Models.Settings_Droid.Instance().Typography().Equals("consolas"))
                         {
@@ -360,7 +360,7 @@ namespace ralvetor.Droid
                     {
                         // Must choose the font layout the same way as the list layout in
                         // updateWidgetListView, so that the items match the widget's font.
-                        if ((int)Android.OS.Build.VERSION.SdkInt >= 26 && !ruff.droid.Models.Settings_Droid.Instance().Typography().Equals("roboto"))
+                        if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.O && !ruff.droid.Models.Settings_Droid.Instance().Typography().Equals("roboto"))
                         {
                             if (ruff.droid.Models.Settings_Droid.Instance().Typography().Equals("consolas"))
                             {
