@@ -42,7 +42,7 @@ namespace ruff
         int _cursorPosition = -1;
         SlidingUpPanelLayout.PanelState _overlayState;
         public DateTime _overlayStateChangedAt;
-		List<SlidingUpPanelLayout.PanelState> _overlayStatePrevious = new List<SlidingUpPanelLayout.PanelState>();
+		List<SlidingUpPanelLayout.PanelState> _overlayStateHistory = new List<SlidingUpPanelLayout.PanelState>();
         int _numCharsOnFetch = -1;
         bool _textChanged;
 
@@ -56,10 +56,10 @@ namespace ruff
         EditText _textarea;
 		View _view;
 		TextView _charCount;
-        TextView _charCount2;
+        TextView _charCountTyping;
         int _charCountInt;
         LinearLayout     _charCount_container;
-        LinearLayout     _charCount2_container;
+        LinearLayout     _charCountTyping_container;
         LinearLayout     _charPrevNav_container;
         LinearLayout     _charNextNav_container;
         LinearLayout     _charStripReading;
@@ -90,9 +90,9 @@ namespace ruff
         LinearLayout _toast;
         bool _toastOpen;
         TextView _wordCount;
-        TextView _wordCount2;
+        TextView _wordCountTyping;
         LinearLayout     _wordCount_container;
-        LinearLayout     _wordCount2_container;
+        LinearLayout     _wordCountTyping_container;
         TextView _wordsLabel;
         public ListView _listView;
         public View     _listView_footer;
@@ -151,7 +151,7 @@ namespace ruff
                 var state = _slidingPanel.GetPanelState();
                 // Every panel state is appended, including Dragging, so the history looks back
                 // over transitions the panel actually went through.
-                _overlayStatePrevious.Add(state);
+                _overlayStateHistory.Add(state);
 
                 // Dragging is an intermediate state. Only settled states change the UI and update
                 // _overlayState.
@@ -213,7 +213,7 @@ namespace ruff
                             // was Expanded, meaning the panel was just closed from full view.
                             // Fewer than three entries makes the index invalid, which the
                             // surrounding catch absorbs.
-                            if (Settings_Droid.Instance().isPlusUser() && Activity_Main.Instance().Ad().Visibility == ViewStates.Gone && _overlayStatePrevious[_overlayStatePrevious.Count - 3] == SlidingUpPanelLayout.PanelState.Expanded)
+                            if (Settings_Droid.Instance().isPlusUser() && Activity_Main.Instance().Ad().Visibility == ViewStates.Gone && _overlayStateHistory[_overlayStateHistory.Count - 3] == SlidingUpPanelLayout.PanelState.Expanded)
                             {
                                 Helper_Animation.fadeInSlight(Activity_Main.Instance(), Activity_Main.Instance().Toolbar());
                             }
@@ -286,19 +286,19 @@ namespace ruff
                         {
                             if (style == "bold")
                             {
-                                StyleSpan span1 = (StyleSpan)spans[i];
-                                if (span1.Style == TypefaceStyle.Bold)
+                                StyleSpan styleSpan = (StyleSpan)spans[i];
+                                if (styleSpan.Style == TypefaceStyle.Bold)
                                 {
-                                    _textarea.EditableText.RemoveSpan(span1);
+                                    _textarea.EditableText.RemoveSpan(styleSpan);
                                     spanHandled = true;
                                 }
                             }
                             else if (style == "italic")
                             {
-                                StyleSpan span1 = (StyleSpan)spans[i];
-                                if (span1.Style == TypefaceStyle.Italic)
+                                StyleSpan styleSpan = (StyleSpan)spans[i];
+                                if (styleSpan.Style == TypefaceStyle.Italic)
                                 {
-                                    _textarea.EditableText.RemoveSpan(span1);
+                                    _textarea.EditableText.RemoveSpan(styleSpan);
                                     spanHandled = true;
                                 }
                             }
@@ -325,23 +325,19 @@ namespace ruff
                     {
                         if (style == "bold")
                         {
-                            var span1 = new StyleSpan(TypefaceStyle.Bold);
-                            sb.SetSpan(span1, 0, selectedText.Length, SpanTypes.ExclusiveExclusive);
+                            sb.SetSpan(new StyleSpan(TypefaceStyle.Bold), 0, selectedText.Length, SpanTypes.ExclusiveExclusive);
                         }
                         else if (style == "italic")
                         {
-                            var span1 = new StyleSpan(TypefaceStyle.Italic);
-                            sb.SetSpan(span1, 0, selectedText.Length, SpanTypes.ExclusiveExclusive);
+                            sb.SetSpan(new StyleSpan(TypefaceStyle.Italic), 0, selectedText.Length, SpanTypes.ExclusiveExclusive);
                         }
                         else if (style == "strikethrough")
                         {
-                            var span1 = new StrikethroughSpan();
-                            sb.SetSpan(span1, 0, selectedText.Length, SpanTypes.ExclusiveExclusive);
+                            sb.SetSpan(new StrikethroughSpan(), 0, selectedText.Length, SpanTypes.ExclusiveExclusive);
                         }
                         else if (style == "underline")
                         {
-                            var span1 = new UnderlineSpan();
-                            sb.SetSpan(span1, 0, selectedText.Length, SpanTypes.ExclusiveExclusive);
+                            sb.SetSpan(new UnderlineSpan(), 0, selectedText.Length, SpanTypes.ExclusiveExclusive);
                         }
 
                         // The timestamp marks the replace below as a style change rather than
@@ -365,7 +361,7 @@ namespace ruff
 
                 if (style == "bold")
                 {
-                    var span1 = new StyleSpan(TypefaceStyle.Bold);
+                    var caretSpan = new StyleSpan(TypefaceStyle.Bold);
 
                     // With the style active and no selection, a span covering the previous
                     // character is set. Its inclusive end makes the next typed characters inherit
@@ -382,7 +378,7 @@ namespace ruff
                             flags = SpanTypes.InclusiveInclusive;
                         }
 
-                        _textarea.EditableText.SetSpan(span1, start, _textarea.SelectionStart, flags);
+                        _textarea.EditableText.SetSpan(caretSpan, start, _textarea.SelectionStart, flags);
                     }
                     else
                     {
@@ -399,9 +395,9 @@ namespace ruff
                         {
                             for (int i = 0; i < spans.Length; i++)
                             {
-                                StyleSpan span2 = (StyleSpan)spans[i];
+                                StyleSpan styleSpan = (StyleSpan)spans[i];
 
-                                if (span2.Style == TypefaceStyle.Bold)
+                                if (styleSpan.Style == TypefaceStyle.Bold)
                                 {
                                     styleStart = _textarea.EditableText.GetSpanStart(spans[i]);
                                     styleEnd   = _textarea.EditableText.GetSpanEnd(spans[i]);
@@ -439,12 +435,11 @@ namespace ruff
 
                             if (newSpans.Count > 0)
                             {
-                                foreach (var span in newSpans)
+                                foreach (var piece in newSpans)
                                 {
-                                    var span3 = new StyleSpan(TypefaceStyle.Bold);
                                     // Recreated pieces are exclusive at both ends so they no
                                     // longer grow as the user types.
-                                    _textarea.EditableText.SetSpan(span3, span.Item1, span.Item2, SpanTypes.ExclusiveExclusive);
+                                    _textarea.EditableText.SetSpan(new StyleSpan(TypefaceStyle.Bold), piece.Item1, piece.Item2, SpanTypes.ExclusiveExclusive);
                                 }
                             }
                         }
@@ -452,7 +447,7 @@ namespace ruff
                 }
                 else if (style == "italic")
                 {
-                    var span1 = new StyleSpan(TypefaceStyle.Italic);
+                    var caretSpan = new StyleSpan(TypefaceStyle.Italic);
 
                     if (_isItalicSpanActive)
                     {
@@ -465,7 +460,7 @@ namespace ruff
                             flags = SpanTypes.InclusiveInclusive;
                         }
 
-                        _textarea.EditableText.SetSpan(span1, start, _textarea.SelectionStart, flags);
+                        _textarea.EditableText.SetSpan(caretSpan, start, _textarea.SelectionStart, flags);
                     }
                     else
                     {
@@ -479,9 +474,9 @@ namespace ruff
                         {
                             for (int i = 0; i < spans.Length; i++)
                             {
-                                StyleSpan span2 = (StyleSpan)spans[i];
+                                StyleSpan styleSpan = (StyleSpan)spans[i];
 
-                                if (span2.Style == TypefaceStyle.Italic)
+                                if (styleSpan.Style == TypefaceStyle.Italic)
                                 {
                                     styleStart = _textarea.EditableText.GetSpanStart(spans[i]);
                                     styleEnd   = _textarea.EditableText.GetSpanEnd(spans[i]);
@@ -512,10 +507,9 @@ namespace ruff
                             // Create new spans
                             if (newSpans.Count > 0)
                             {
-                                foreach (var span in newSpans)
+                                foreach (var piece in newSpans)
                                 {
-                                    var span3 = new StyleSpan(TypefaceStyle.Italic);
-                                    _textarea.EditableText.SetSpan(span3, span.Item1, span.Item2, SpanTypes.ExclusiveExclusive);
+                                    _textarea.EditableText.SetSpan(new StyleSpan(TypefaceStyle.Italic), piece.Item1, piece.Item2, SpanTypes.ExclusiveExclusive);
                                 }
                             }
                         }
@@ -523,7 +517,7 @@ namespace ruff
                 }
                 else if (style == "strikethrough")
                 {
-                    var span1 = new StrikethroughSpan();
+                    var caretSpan = new StrikethroughSpan();
 
                     if (_isStrikethroughSpanActive)
                     {
@@ -535,7 +529,7 @@ namespace ruff
                             start = 0;
                         }
 
-                        _textarea.EditableText.SetSpan(span1, start, _textarea.SelectionStart, flags);
+                        _textarea.EditableText.SetSpan(caretSpan, start, _textarea.SelectionStart, flags);
                     }
                     else
                     {
@@ -577,10 +571,9 @@ namespace ruff
                             // Create new spans
                             if (newSpans.Count > 0)
                             {
-                                foreach (var span in newSpans)
+                                foreach (var piece in newSpans)
                                 {
-                                    var span3 = new StrikethroughSpan();
-                                    _textarea.EditableText.SetSpan(span3, span.Item1, span.Item2, SpanTypes.ExclusiveExclusive);
+                                    _textarea.EditableText.SetSpan(new StrikethroughSpan(), piece.Item1, piece.Item2, SpanTypes.ExclusiveExclusive);
                                 }
                             }
                         }
@@ -588,14 +581,14 @@ namespace ruff
                 }
                 else if (style == "underline")
                 {
-                    var span1 = new UnderlineSpan();
+                    var caretSpan = new UnderlineSpan();
 
                     if (_isUnderlineSpanActive)
                     {
                         int start       = _textarea.SelectionStart;
                         var flags       = SpanTypes.InclusiveInclusive;
 
-                        _textarea.EditableText.SetSpan(span1, start, _textarea.SelectionStart, flags);
+                        _textarea.EditableText.SetSpan(caretSpan, start, _textarea.SelectionStart, flags);
                     }
                     else
                     {
@@ -607,8 +600,8 @@ namespace ruff
                         Java.Lang.Object[] spans1 = _textarea.EditableText.GetSpans(_textarea.SelectionStart - 1, _textarea.SelectionStart,     Java.Lang.Class.FromType(typeof(UnderlineSpan)));
                         // The spans one character ahead are also checked, so a caret just before
                         // an underlined run is handled.
-                        Java.Lang.Object[] spans2 = _textarea.EditableText.GetSpans(_textarea.SelectionStart + 1, _textarea.SelectionStart + 2, Java.Lang.Class.FromType(typeof(UnderlineSpan)));
-                        if (spans1.Length > 0 || spans2.Length > 0)
+                        Java.Lang.Object[] spansAhead = _textarea.EditableText.GetSpans(_textarea.SelectionStart + 1, _textarea.SelectionStart + 2, Java.Lang.Class.FromType(typeof(UnderlineSpan)));
+                        if (spans1.Length > 0 || spansAhead.Length > 0)
                         {
                             bool noPrepending = false;
 
@@ -617,7 +610,7 @@ namespace ruff
                             // are split.
                             if (spans1.Length == 0)
                             {
-                                spans1 = spans2;
+                                spans1 = spansAhead;
                                 noPrepending = true;
                             }
 
@@ -659,10 +652,9 @@ namespace ruff
                             // Create new spans
                             if (newSpans.Count > 0)
                             {
-                                foreach (var span in newSpans)
+                                foreach (var piece in newSpans)
                                 {
-                                    var span3 = new UnderlineSpan();
-                                    _textarea.EditableText.SetSpan(span3, span.Item1, span.Item2, SpanTypes.ExclusiveExclusive);
+                                    _textarea.EditableText.SetSpan(new UnderlineSpan(), piece.Item1, piece.Item2, SpanTypes.ExclusiveExclusive);
                                 }
                             }
                         }
@@ -873,7 +865,6 @@ namespace ruff
                     return;
                 }
 
-                var start1 = Instance().Textarea().SelectionStart;
                 // The short delay lets the tap move the caret before it is read.
                 await Task.Delay(25);
                 var start = Instance().Textarea().SelectionStart;
@@ -884,7 +875,7 @@ namespace ruff
                     // caret is then moved past the space.
                     case ' ':
                         
-                        bool b = false;
+                        bool toggled = false;
 
                         if (Instance().Textarea().Text[start - 1] == (char)9744)
                         {
@@ -892,16 +883,16 @@ namespace ruff
                             // flicker is visible.
                             Instance().Textarea().SetCursorVisible(false);
                             Instance().Textarea().EditableText.Replace(start - 1, start, "☑");
-                            b = true;
+                            toggled = true;
                         }
                         else if (Instance().Textarea().Text[start - 1] == (char)9745)
                         {
                             Instance().Textarea().SetCursorVisible(false);
                             Instance().Textarea().EditableText.Replace(start - 1, start, "☐");
-                            b = true;
+                            toggled = true;
                         }
 
-                        if (b)
+                        if (toggled)
                         {
                             if (Instance().Textarea().Text[start] == ' ')
                             {
@@ -977,11 +968,11 @@ namespace ruff
                 int chars         = Helper_String.GetNumChars(draftContent);
                 _charCountInt     = chars;
                 _charCount.Text   = chars.ToString();
-                _charCount2.Text  = chars.ToString();
+                _charCountTyping.Text  = chars.ToString();
 
                 int words         = Helper_String_Droid.GetNumWords(draftContent);
                 _wordCount.Text   = words.ToString();
-                _wordCount2.Text  = words.ToString();
+                _wordCountTyping.Text  = words.ToString();
 
                 // Empty text shows "-" instead of a time.
                 if (words == 0)
@@ -1020,7 +1011,7 @@ namespace ruff
                     }
                 }
             }
-            catch (Exception e1)
+            catch (Exception e)
             {
                 return;
             }
@@ -1190,7 +1181,7 @@ namespace ruff
                         {
                             _stashed_count.Visibility = ViewStates.Visible;
                             // Non-plus users see their stash count out of a limit of 10.
-                            _stashed_count.Text = ViewModel_Droid.Instance().Db().NumStashed().ToString() + "/" + 10.ToString();
+                            _stashed_count.Text = ViewModel_Droid.Instance().Db().NumStashed().ToString() + "/" + Settings_Droid._NUM_FREE_TEXT.ToString();
                         }
                     }
 
@@ -1236,9 +1227,9 @@ namespace ruff
             _cursorPosition = _textarea.SelectionStart;
         }
 
-        public void SetNumCharsOnFetch(int l)
+        public void SetNumCharsOnFetch(int numChars)
         {
-            _numCharsOnFetch = l;
+            _numCharsOnFetch = numChars;
         }
 
         public void ResetCursorPosition()
@@ -1269,7 +1260,7 @@ namespace ruff
                         Helper_Keyboard.SetGravity(Activity_Main.Instance().Content().Textarea());
                     }
 				}
-				catch (Exception ee)
+				catch (Exception e)
 				{
 				}
 			};
@@ -1297,11 +1288,11 @@ namespace ruff
                 {
                     // The char count taps move the caret one character forward, stopping at the
                     // end of the text.
-                    int s = Textarea().SelectionStart + 1;
+                    int nextPosition = Textarea().SelectionStart + 1;
 
-                    if (s <= Textarea().Length())
+                    if (nextPosition <= Textarea().Length())
                     {
-                        Textarea().SetSelection(s);
+                        Textarea().SetSelection(nextPosition);
                     }
                 }
                 catch (Exception e)
@@ -1309,15 +1300,15 @@ namespace ruff
                 }
             };
 
-            _charCount2_container.Click += (a, b) =>
+            _charCountTyping_container.Click += (a, b) =>
             {
                 try
                 {
-                    int s = Textarea().SelectionStart + 1;
+                    int nextPosition = Textarea().SelectionStart + 1;
 
-                    if (s <= Textarea().Length())
+                    if (nextPosition <= Textarea().Length())
                     {
-                        Textarea().SetSelection(s);
+                        Textarea().SetSelection(nextPosition);
                     }
                 }
                 catch (Exception e)
@@ -1483,11 +1474,11 @@ namespace ruff
                 try
                 {
                     // The word count taps move the caret one character back, stopping at 0.
-                    int tmp = Textarea().SelectionStart - 1;
+                    int prevPosition = Textarea().SelectionStart - 1;
 
-                    if (tmp >= 0)
+                    if (prevPosition >= 0)
                     {
-                        Textarea().SetSelection(tmp);
+                        Textarea().SetSelection(prevPosition);
                     }
                 }
                 catch (Exception e)
@@ -1496,15 +1487,15 @@ namespace ruff
                 }
             };
 
-            _wordCount2_container.Click += (a, b) =>
+            _wordCountTyping_container.Click += (a, b) =>
             {
                 try
                 {
-                    int tmp = Textarea().SelectionStart - 1;
+                    int prevPosition = Textarea().SelectionStart - 1;
 
-                    if (tmp >= 0)
+                    if (prevPosition >= 0)
                     {
-                        Textarea().SetSelection(tmp);
+                        Textarea().SetSelection(prevPosition);
                     }
                 }
                 catch (Exception e)
@@ -1600,8 +1591,8 @@ namespace ruff
                 try
                 {
                     char thisChar = ' ';
-                    char nextChar = ' ';
-                    char thirdChar = ' ';
+                    char prevChar = ' ';
+                    char prevPrevChar = ' ';
                     // Moves to the next character that follows two newlines, which is the start of
                     // the next paragraph.
                     for (int i = Textarea().SelectionStart + 2; i <= Textarea().Length(); i++)
@@ -1609,9 +1600,9 @@ namespace ruff
                         thisChar = Textarea().Text[i];
                         if (thisChar != '\n')
                         {
-                            nextChar = Textarea().Text[i - 1];
-                            thirdChar = Textarea().Text[i - 2];
-                            if (nextChar == '\n' && thirdChar == '\n')
+                            prevChar = Textarea().Text[i - 1];
+                            prevPrevChar = Textarea().Text[i - 2];
+                            if (prevChar == '\n' && prevPrevChar == '\n')
                             {
                                 Textarea().SetSelection(i);
                                 return;
@@ -1635,16 +1626,16 @@ namespace ruff
                 try
                 {
                     char thisChar = ' ';
-                    char nextChar = ' ';
-                    char thirdChar = ' ';
+                    char prevChar = ' ';
+                    char prevPrevChar = ' ';
                     for (int i = Textarea().SelectionStart + 2; i <= Textarea().Length(); i++)
                     {
                         thisChar = Textarea().Text[i];
                         if (thisChar != '\n')
                         {
-                            nextChar = Textarea().Text[i - 1];
-                            thirdChar = Textarea().Text[i - 2];
-                            if (nextChar == '\n' && thirdChar == '\n')
+                            prevChar = Textarea().Text[i - 1];
+                            prevPrevChar = Textarea().Text[i - 2];
+                            if (prevChar == '\n' && prevPrevChar == '\n')
                             {
                                 Textarea().SetSelection(i);
                                 return;
@@ -1703,14 +1694,14 @@ namespace ruff
         /// <summary>
         /// Repeated calls with the same status are ignored.
         /// </summary>
-        public async void SetKeyboardUpStatus(bool s)
+        public async void SetKeyboardUpStatus(bool isUp)
         {
-            if (_isKeyboardUp == s)
+            if (_isKeyboardUp == isUp)
             {
                 return;
             }
 
-            _isKeyboardUp = s;
+            _isKeyboardUp = isUp;
 
             if (_isKeyboardUp)
             {
@@ -1802,8 +1793,8 @@ namespace ruff
             _textarea.Enabled = false;
             Activity_Main.Instance().ViewPager().SetPagingEnabled(false);
 
-            ((ViewGroup)Activity_Main.Instance().FAB()).GetChildAt(0).Visibility = ViewStates.Gone;
-            ((ViewGroup)Activity_Main.Instance().FAB()).GetChildAt(4).Visibility = ViewStates.Gone;
+            Activity_Main.Instance().FAB().GetChildAt(0).Visibility = ViewStates.Gone;
+            Activity_Main.Instance().FAB().GetChildAt(4).Visibility = ViewStates.Gone;
 
             Activity_Main.Instance().ShowTransientBar();
         }
@@ -1815,8 +1806,8 @@ namespace ruff
             _textarea.Enabled = true;
             Activity_Main.Instance().ViewPager().SetPagingEnabled(true);
 
-            ((ViewGroup)Activity_Main.Instance().FAB()).GetChildAt(0).Visibility = ViewStates.Visible;
-            ((ViewGroup)Activity_Main.Instance().FAB()).GetChildAt(4).Visibility = ViewStates.Visible;
+            Activity_Main.Instance().FAB().GetChildAt(0).Visibility = ViewStates.Visible;
+            Activity_Main.Instance().FAB().GetChildAt(4).Visibility = ViewStates.Visible;
 
             if (Settings_Droid.Instance().isPlusUser())
             {
@@ -1877,10 +1868,10 @@ namespace ruff
                 _charStripReading               = _view.FindViewById<LinearLayout>(Resource.Id.char_strip_reading);
                 _charStripTyping                = _view.FindViewById<LinearLayout>(Resource.Id.char_strip_typing);
                 _charCount                      = _view.FindViewById<TextView>    (Resource.Id.char_strip_count_reading);
-                _charCount2                     = _view.FindViewById<TextView>    (Resource.Id.char_strip_count_typing);
+                _charCountTyping                = _view.FindViewById<TextView>    (Resource.Id.char_strip_count_typing);
                 _charsLabel                     = _view.FindViewById<TextView>    (Resource.Id.char_strip_label_reading);
                 _charCount_container            = _view.FindViewById<LinearLayout>(Resource.Id.char_strip_count_reading_container);
-                _charCount2_container           = _view.FindViewById<LinearLayout>(Resource.Id.char_strip_count_typing_container);
+                _charCountTyping_container      = _view.FindViewById<LinearLayout>(Resource.Id.char_strip_count_typing_container);
                 _charPrevNav_container          = _view.FindViewById<LinearLayout>(Resource.Id.char_strip_prevnav);
                 _charNextNav_container          = _view.FindViewById<LinearLayout>(Resource.Id.char_strip_nextnav);
                 _navigatorPrev1                 = _view.FindViewById<TextView>    (Resource.Id.char_strip_prevnav_1);
@@ -1900,20 +1891,19 @@ namespace ruff
                 _stashed_header                 = _view.FindViewById<LinearLayout>(Resource.Id.stashed_header);
                 _wordsLabel                     = _view.FindViewById<TextView>    (Resource.Id.char_strip_label_typing);
                 _wordCount                      = _view.FindViewById<TextView>    (Resource.Id.word_strip_wordcount_reading);
-                _wordCount2                     = _view.FindViewById<TextView>    (Resource.Id.word_strip_wordcount_typing);
+                _wordCountTyping                = _view.FindViewById<TextView>    (Resource.Id.word_strip_wordcount_typing);
                 _wordCount_container            = _view.FindViewById<LinearLayout>(Resource.Id.word_strip_wordcount_container_reading);
-                _wordCount2_container           = _view.FindViewById<LinearLayout>(Resource.Id.word_strip_wordcount_container_typing);
+                _wordCountTyping_container      = _view.FindViewById<LinearLayout>(Resource.Id.word_strip_wordcount_container_typing);
 
                 // Chinese hides the word counts, and the char count is widened to fill the strip.
                 if (ruff.droid.Classes.Helper_String_Droid.GetLanguage() == "zh")
                 {
                     // Words not needed for Chinese so remove from UI
                     _wordCount_container.Visibility  = ViewStates.Gone;
-                    _wordCount2_container.Visibility = ViewStates.Gone;
+                    _wordCountTyping_container.Visibility = ViewStates.Gone;
 
-                    var charCount2_containerParams   = new LinearLayout.LayoutParams(-2, -2, 100f);
-                    _charCount2_container.LayoutParameters = charCount2_containerParams;
-                    _charCount2_container.SetGravity(GravityFlags.Center);
+                    _charCountTyping_container.LayoutParameters = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent, 100f);
+                    _charCountTyping_container.SetGravity(GravityFlags.Center);
                 }
 
                 try
@@ -1925,19 +1915,19 @@ namespace ruff
                         if (Helper_Layout.DisplayDensity() >= 3.375)
                         {
                             // Remove side margins of the arrows
-                            var layout = new LinearLayout.LayoutParams(-2, -2);
+                            var layout = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
                             layout.SetMargins(0, 0, 0, 0);
                             _charPrevNav_container.LayoutParameters = layout;
 
-                            var layout2 = new LinearLayout.LayoutParams(-2, -2);
+                            var layout2 = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
                             layout2.SetMargins(0, 0, 0, 0);
                             _charNextNav_container.LayoutParameters = layout2;
 
                             _charsLabel.SetTextSize(ComplexUnitType.Dip, 7);
                             _wordsLabel.SetTextSize(ComplexUnitType.Dip, 7);
       
-                            _charCount2.SetTextSize(ComplexUnitType.Dip, 9);
-                            _wordCount2.SetTextSize(ComplexUnitType.Dip, 9);
+                            _charCountTyping.SetTextSize(ComplexUnitType.Dip, 9);
+                            _wordCountTyping.SetTextSize(ComplexUnitType.Dip, 9);
 
                             _navigatorPrev1.SetTextSize(ComplexUnitType.Dip, 10);
                             _navigatorPrev2.SetTextSize(ComplexUnitType.Dip, 10);
@@ -1949,12 +1939,12 @@ namespace ruff
                         else if (Helper_Layout.DisplayDensity() >= 3.125)
                         {
                             // Reduce side margins of the arrows
-                            var layout = new LinearLayout.LayoutParams(-2, -2);
-                            layout.SetMargins((int)((LinearLayout.LayoutParams)_charPrevNav_container.LayoutParameters).LeftMargin / 4, 0, 0, 0);
+                            var layout = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
+                            layout.SetMargins(((LinearLayout.LayoutParams)_charPrevNav_container.LayoutParameters).LeftMargin / 4, 0, 0, 0);
                             _charPrevNav_container.LayoutParameters = layout;
 
-                            var layout2 = new LinearLayout.LayoutParams(-2, -2);
-                            layout2.SetMargins(0, 0, (int)((LinearLayout.LayoutParams)_charNextNav_container.LayoutParameters).RightMargin / 4, 0);
+                            var layout2 = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
+                            layout2.SetMargins(0, 0, ((LinearLayout.LayoutParams)_charNextNav_container.LayoutParameters).RightMargin / 4, 0);
                             _charNextNav_container.LayoutParameters = layout2;
 
                             _charsLabel.SetTextSize(ComplexUnitType.Dip, 8);
@@ -1969,12 +1959,12 @@ namespace ruff
                         }
                         else
                         {
-                            var layout = new LinearLayout.LayoutParams(-2, -2);
-                            layout.SetMargins((int)((LinearLayout.LayoutParams)_charPrevNav_container.LayoutParameters).LeftMargin / 4, 0, 0, 0);
+                            var layout = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
+                            layout.SetMargins(((LinearLayout.LayoutParams)_charPrevNav_container.LayoutParameters).LeftMargin / 4, 0, 0, 0);
                             _charPrevNav_container.LayoutParameters = layout;
 
-                            var layout2 = new LinearLayout.LayoutParams(-2, -2);
-                            layout2.SetMargins(0, 0, (int)((LinearLayout.LayoutParams)_charNextNav_container.LayoutParameters).RightMargin / 4, 0);
+                            var layout2 = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
+                            layout2.SetMargins(0, 0, ((LinearLayout.LayoutParams)_charNextNav_container.LayoutParameters).RightMargin / 4, 0);
                             _charNextNav_container.LayoutParameters = layout2;
 
                             _charsLabel.SetTextSize(ComplexUnitType.Dip, 8);
@@ -1990,12 +1980,12 @@ namespace ruff
                     }
                     else if (Helper_Layout.DisplayBardiDensity() < 150)
                     {
-                        var layout = new LinearLayout.LayoutParams(-2, -2);
-                        layout.SetMargins((int)((LinearLayout.LayoutParams)_charPrevNav_container.LayoutParameters).LeftMargin / 4, 0, 0, 0);
+                        var layout = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
+                        layout.SetMargins(((LinearLayout.LayoutParams)_charPrevNav_container.LayoutParameters).LeftMargin / 4, 0, 0, 0);
                         _charPrevNav_container.LayoutParameters = layout;
 
-                        var layout2 = new LinearLayout.LayoutParams(-2, -2);
-                        layout2.SetMargins(0, 0, (int)((LinearLayout.LayoutParams)_charNextNav_container.LayoutParameters).RightMargin / 4, 0);
+                        var layout2 = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
+                        layout2.SetMargins(0, 0, ((LinearLayout.LayoutParams)_charNextNav_container.LayoutParameters).RightMargin / 4, 0);
                         _charNextNav_container.LayoutParameters = layout2;
 
                         _charsLabel.SetTextSize(ComplexUnitType.Dip, 8);
@@ -2012,12 +2002,12 @@ namespace ruff
                     {
                         if (Helper_Layout.DisplayBardiDensity() < 160)
                         {
-                            var layout = new LinearLayout.LayoutParams(-2, -2);
-                            layout.SetMargins((int)((LinearLayout.LayoutParams)_charPrevNav_container.LayoutParameters).LeftMargin / 4, 0, 0, 0);
+                            var layout = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
+                            layout.SetMargins(((LinearLayout.LayoutParams)_charPrevNav_container.LayoutParameters).LeftMargin / 4, 0, 0, 0);
                             _charPrevNav_container.LayoutParameters = layout;
 
-                            var layout2 = new LinearLayout.LayoutParams(-2, -2);
-                            layout2.SetMargins(0, 0, (int)((LinearLayout.LayoutParams)_charNextNav_container.LayoutParameters).RightMargin / 4, 0);
+                            var layout2 = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
+                            layout2.SetMargins(0, 0, ((LinearLayout.LayoutParams)_charNextNav_container.LayoutParameters).RightMargin / 4, 0);
                             _charNextNav_container.LayoutParameters = layout2;
                         }
 
@@ -2155,12 +2145,12 @@ namespace ruff
         /// </summary>
         private class PanelSlideListener : Java.Lang.Object, SlidingUpPanelLayout.IPanelSlideListener
         {
-            public void OnPanelSlide(View p0, float p1)
+            public void OnPanelSlide(View panel, float slideOffset)
             {
                 
             }
 
-            public void OnPanelStateChanged(View p0, SlidingUpPanelLayout.PanelState p1, SlidingUpPanelLayout.PanelState p2)
+            public void OnPanelStateChanged(View panel, SlidingUpPanelLayout.PanelState previousState, SlidingUpPanelLayout.PanelState newState)
             {
                 
             }
@@ -2186,7 +2176,7 @@ namespace ruff
             /// These are the list markers recognised at a line start: asterisk, hyphen, bullet,
             /// empty checkbox and checked checkbox.
             /// </summary>
-            char[] _specialChars = { '*', '-', '•', (char)9744, (char)9745 };  // •☐☑
+            char[] _listMarkers = { '*', '-', '•', (char)9744, (char)9745 };  // •☐☑
 
             bool        _editing;
             /// <summary>
@@ -2194,17 +2184,17 @@ namespace ruff
             /// </summary>
             bool        _magicShowActive;           // Used to prevent multiple threads triggering magic
             DateTime    _lastDbUpdate;
-            int         _pstart = -1;
-            int         _plength = -1;
+            int         _lastSelectionStart = -1;
+            int         _lastLength = -1;
             char        _previousChar;
             int         _previousLength;
             SpannableStringBuilder _sBuilder;
             int         _selectionStart;
             EditText    _textView;
 
-            public TextWatcher(EditText t)
+            public TextWatcher(EditText editText)
             {
-                _textView = t;
+                _textView = editText;
             }
 
             public void AfterTextChanged(IEditable s)
@@ -2252,9 +2242,8 @@ namespace ruff
                         RemoveUnderline();
 
                         // Update db at most every 10ms
-                        DateTime now = DateTime.Now;
                         // Draft saves are throttled to one per 10 ms window.
-                        if (now.Subtract(_lastDbUpdate).TotalMilliseconds > 10)
+                        if (DateTime.Now.Subtract(_lastDbUpdate).TotalMilliseconds > 10)
                         {
                             ViewModel_Droid.Instance().DraftHandler().Update();
                             _lastDbUpdate = DateTime.Now;
@@ -2305,7 +2294,7 @@ namespace ruff
                         Adapter_Toolbar.Instance().Reset();
 
                         // Sync toolbar settings with the spans when the cursor has moved
-                        if (_pstart < 0 || _textView.SelectionStart - _pstart > 1 || _textView.SelectionStart - _pstart < -1 || s.Length() < _plength)
+                        if (_lastSelectionStart < 0 || _textView.SelectionStart - _lastSelectionStart > 1 || _textView.SelectionStart - _lastSelectionStart < -1 || s.Length() < _lastLength)
                         {
                             if (ViewModel_Toolbar_Droid.Toolbar() != null)
                             {
@@ -2504,8 +2493,8 @@ namespace ruff
 
                         // The caret position and length are stored here for the cursor-jump test
                         // on the next change.
-                        _pstart   = _textView.SelectionStart;
-                        _plength  = s.Length();
+                        _lastSelectionStart = _textView.SelectionStart;
+                        _lastLength         = s.Length();
 
                         // A deletion leaves no character at start + before to inspect, so the
                         // marker checks below are skipped.
@@ -2515,14 +2504,14 @@ namespace ruff
                         }
 
                         // This is the last character of the inserted text, the one just typed.
-                        char t = s.CharAt(start + before);
+                        char typedChar = s.CharAt(start + before);
 
                         // [] to ☐
                         try
                         {
                             // Typing "]" right after "[" replaces both characters with an empty
                             // checkbox and a space. The caret lands after the space.
-                            if (t == ']' && _textView.Text[start + before - 1] == '[')
+                            if (typedChar == ']' && _textView.Text[start + before - 1] == '[')
                             {
                                 SpannableStringBuilder builder = new SpannableStringBuilder(_textView.EditableText);
                                 builder.Replace(start + before - 1, start + before + 1, "☐ ");
@@ -2545,7 +2534,7 @@ namespace ruff
                             // This is a cheap gate over the whole text before any line scanning. A
                             // marker counts only at the very start of the text or right after a
                             // newline.
-                            foreach (char c in _specialChars)
+                            foreach (char c in _listMarkers)
                             {
                                 if (_textView.Text.Contains("\n" + c) || (_textView.Text.Length >= 1 && _textView.Text[0] == c))
                                 {
@@ -2564,19 +2553,18 @@ namespace ruff
                                 }
                             }
                         }
-                        catch (Exception e2)
+                        catch (Exception e)
                         {
                         }
 
                         if (listMarkersFound)
                         {
                             // Magic
-                            DateTime now1 = DateTime.Now;
 
                             // Edits within 50 ms of the last continuation, including the text swap
                             // this method itself causes, are ignored. This keeps the inserted
                             // marker from triggering another continuation.
-                            if (now1.Subtract(_lastAutoMagic).TotalMilliseconds <= 50 || _magicShowActive)
+                            if (DateTime.Now.Subtract(_lastAutoMagic).TotalMilliseconds <= 50 || _magicShowActive)
                             {
                                 return;
                             }
@@ -2597,9 +2585,7 @@ namespace ruff
                                 int newlineBeforeIndex = end - 1;
                                 // end is the character just before the caret. Continuation only
                                 // proceeds when the user has just typed a newline.
-                                char c = _textView.Text[end];
-
-                                if (c == '\n')
+                                if (_textView.Text[end] == '\n')
                                 {
                                     // prevL_start is the start of the line just finished.
                                     // thisL_start is the start of the line before it, and -99
@@ -2667,7 +2653,7 @@ namespace ruff
                                                 }
                                             }
                                         }
-                                        catch (Exception xy)
+                                        catch (Exception e)
                                         {
                                             break;
                                         }
@@ -2678,46 +2664,46 @@ namespace ruff
                                         // Numbered
 
                                         // Get the previous number
-                                        int step1 = 0;
-                                        string num1 = "";
-                                        char y = ' ';
-                                        bool md = false;
+                                        int offset = 0;
+                                        string digits = "";
+                                        char separator = ' ';
+                                        bool pastDigits = false;
                                         int firstDigitChar = -99;
                                         for (int i = prevL_start; i <= prevL_start + 10; i++)
                                         {
                                             try
                                             {
-                                                if (Char.IsDigit(_textView.Text[i]) && !md)
+                                                if (Char.IsDigit(_textView.Text[i]) && !pastDigits)
                                                 {
                                                     if (firstDigitChar < 0)
                                                     {
                                                         firstDigitChar = i;
                                                     }
 
-                                                    num1 += _textView.Text[i].ToString();
+                                                    digits += _textView.Text[i].ToString();
                                                 }
                                                 else
                                                 {
                                                     // If the very first character examined is not a
                                                     // digit, there is no number to continue, so the
                                                     // method exits without changes.
-                                                    if (step1 == 0)
+                                                    if (offset == 0)
                                                     {
                                                         return;
                                                     }
 
-                                                    if (!md)
+                                                    if (!pastDigits)
                                                     {
                                                         if (_textView.Text[i] != '\n')
                                                         {
-                                                            y = _textView.Text[i];
+                                                            separator = _textView.Text[i];
                                                         }
 
                                                         // A colon right after the number marks heading-style
                                                         // numbering. Such lines are not continued as a list.
-                                                        if (y != ':')
+                                                        if (separator != ':')
                                                         {
-                                                            md = true;
+                                                            pastDigits = true;
                                                         }
                                                         else
                                                         {
@@ -2730,18 +2716,18 @@ namespace ruff
                                                     }
                                                 }
                                             }
-                                            catch (Exception xx)
+                                            catch (Exception e)
                                             {
                                                 break;
                                             }
 
-                                            step1++;
+                                            offset++;
                                         }
 
-                                        // num1 holds only the leading digits of the previous line,
+                                        // digits holds only the leading digits of the previous line,
                                         // found within 11 characters of its start. For example,
                                         // "12. foo" gives 12, and the next item becomes 13.
-                                        int number1 = Convert.ToInt32(num1);
+                                        int number = Convert.ToInt32(digits);
 
                                         try
                                         {
@@ -2751,91 +2737,91 @@ namespace ruff
                                                 if (Char.IsDigit(_textView.Text[thisL_start]))
                                                 {
                                                     // this-previous should equal 1
-                                                    int step2 = 0;
-                                                    string num2 = "";
-                                                    bool md2 = false;
+                                                    int offsetAbove = 0;
+                                                    string digitsAbove = "";
+                                                    bool pastDigitsAbove = false;
                                                     for (int i = thisL_start; i <= thisL_start + 10; i++)
                                                     {
                                                         try
                                                         {
-                                                            if (Char.IsDigit(_textView.Text[i]) && !md2)
+                                                            if (Char.IsDigit(_textView.Text[i]) && !pastDigitsAbove)
                                                             {
-                                                                num2 += _textView.Text[i].ToString();
+                                                                digitsAbove += _textView.Text[i].ToString();
                                                             }
-                                                            else if (!md2)
+                                                            else if (!pastDigitsAbove)
                                                             {
-                                                                md2 = true;
+                                                                pastDigitsAbove = true;
                                                             }
                                                             else
                                                             {
                                                                 break;
                                                             }
                                                         }
-                                                        catch (Exception yy)
+                                                        catch (Exception e)
                                                         {
                                                             break;
                                                         }
 
-                                                        step2++;
+                                                        offsetAbove++;
                                                     }
 
-                                                    int number2 = Convert.ToInt32(num2);
+                                                    int numberAbove = Convert.ToInt32(digitsAbove);
 
-                                                    if (number1 - number2 != 1)
+                                                    if (number - numberAbove != 1)
                                                     {
                                                         return;  // Last exit condition: lists are not sequencial, expected 1
                                                     }
                                                 }
-                                                else if (number1 != 1)
+                                                else if (number != 1)
                                                 {
                                                     return;  // Last exit condition: lists are not sequencial, expected 1
                                                 }
                                             }
-                                            else if (number1 != 1)
+                                            else if (number != 1)
                                             {
                                                 return;  // Last exit condition: lists are not sequencial, expected 1
                                             }
                                         }
-                                        catch (Exception p)
+                                        catch (Exception e)
                                         {
                                         }
 
                                         // Get next number and replace with + 1
-                                        int number3 = Convert.ToInt32(num1) + 1;
+                                        int nextNumber = Convert.ToInt32(digits) + 1;
 
                                         // The separator read from the previous line is reused, so
                                         // "2)" continues as "3) ". A space separator yields "3 "
                                         // with no extra space added.
-                                        string number3text = number3.ToString() + y;
-                                        if (y != ' ')
+                                        string nextMarker = nextNumber.ToString() + separator;
+                                        if (separator != ' ')
                                         {
-                                            number3text += " ";
+                                            nextMarker += " ";
                                         }
 
                                         // Construct now and swap out below
                                         var builder = new SpannableStringBuilder(_textView.EditableText);
                                         // Caret target after the inserted marker. For example,
-                                        // with the newline at end = 10 and number3text "3. " (3
+                                        // with the newline at end = 10 and nextMarker "3. " (3
                                         // chars), the caret goes to 10 + 3 + 1 = 14, just after
                                         // the marker.
-                                        int x = end + number3text.Length + 1;
+                                        int caretAfterMarker = end + nextMarker.Length + 1;
 
                                         // A list begun from the toolbar within the last 100 ms
                                         // already inserted its own marker. Skipping the insert
                                         // here avoids a second marker on the new line.
                                         if (DateTime.Now.Subtract(_lastListAddedViaToolbar).TotalMilliseconds > 100)
                                         {
-                                            builder.Insert(end + 1, number3text);
+                                            builder.Insert(end + 1, nextMarker);
                                             _sBuilder = builder;
-                                            _selectionStart = x;
+                                            _selectionStart = caretAfterMarker;
                                         }
 
                                         // Renumber the rest
-                                        for (int i = x; i <= x + 500; i++)
+                                        for (int i = caretAfterMarker; i <= caretAfterMarker + 500; i++)
                                         {
                                             try
                                             {
-                                                number3text = "";
+                                                nextMarker = "";
                                                 // A line start is a character that is not a newline
                                                 // and follows a newline. Blank lines are skipped,
                                                 // not treated as list breaks.
@@ -2846,25 +2832,25 @@ namespace ruff
                                                         return;
                                                     }
 
-                                                    number3++;
-                                                    number3text = number3.ToString() + y;
+                                                    nextNumber++;
+                                                    nextMarker = nextNumber.ToString() + separator;
 
-                                                    if (y != ' ')
+                                                    if (separator != ' ')
                                                     {
-                                                        number3text += " ";
+                                                        nextMarker += " ";
                                                     }
 
                                                     // Construct now and apply. The line's marker
                                                     // still holds the number before the increment,
                                                     // so "9. " is replaced by "10. " and its text stays.
                                                     builder = new SpannableStringBuilder(builder);
-                                                    builder.Replace(i, i + number3text.Length - number3.ToString().Length + (number3 - 1).ToString().Length, number3text);
+                                                    builder.Replace(i, i + nextMarker.Length - nextNumber.ToString().Length + (nextNumber - 1).ToString().Length, nextMarker);
 
                                                     _sBuilder = builder;
-                                                    _selectionStart = x;
+                                                    _selectionStart = caretAfterMarker;
                                                 }
                                             }
-                                            catch (Exception e912)
+                                            catch (Exception e)
                                             {
                                                 break;
                                             }
@@ -2875,9 +2861,8 @@ namespace ruff
                                         if (_textView.Text[prevL_start] == '*' || _textView.Text[prevL_start] == '-' || _textView.Text[prevL_start] == (char)8226)
                                         {
                                             // Bullet points
-                                            DateTime now2 = DateTime.Now;
 
-                                            if (now2.Subtract(_lastListAddedViaToolbar).TotalMilliseconds > 100)
+                                            if (DateTime.Now.Subtract(_lastListAddedViaToolbar).TotalMilliseconds > 100)
                                             {
                                                 string key = _textView.Text[prevL_start].ToString() + " ";
 
@@ -2892,9 +2877,8 @@ namespace ruff
                                         else if (_textView.Text[prevL_start] == (char)9744 || _textView.Text[prevL_start] == (char)9745)
                                         {
                                             // Checkboxes
-                                            DateTime now3 = DateTime.Now;
 
-                                            if (now3.Subtract(_lastListAddedViaToolbar).TotalMilliseconds > 100)
+                                            if (DateTime.Now.Subtract(_lastListAddedViaToolbar).TotalMilliseconds > 100)
                                             {
                                                 string key = "☐ ";
 
@@ -2943,7 +2927,7 @@ namespace ruff
                                             }
                                         }
                                     }
-                                    catch (Exception xy)
+                                    catch (Exception e)
                                     {
                                         break;
                                     }
@@ -2952,7 +2936,7 @@ namespace ruff
                                 // number stays 0 when that line is not numbered, so the next
                                 // numbered line becomes 1.
                                 int number = 0;
-                                string num = "";
+                                string numberText = "";
 
                                 if (Char.IsDigit(_textView.Text[prevL_start]))
                                 {
@@ -2964,14 +2948,14 @@ namespace ruff
                                         {
                                             if (Char.IsDigit(_textView.Text[i]))
                                             {
-                                                num += _textView.Text[i].ToString();
+                                                numberText += _textView.Text[i].ToString();
                                             }
                                             else
                                             {
                                                 break;
                                             }
                                         }
-                                        catch (Exception yy)
+                                        catch (Exception e)
                                         {
                                             break;
                                         }
@@ -2979,7 +2963,7 @@ namespace ruff
                                         step++;
                                     }
 
-                                    number = Convert.ToInt32(num);
+                                    number = Convert.ToInt32(numberText);
                                 }
 
                                 var builder = new SpannableStringBuilder(_textView.EditableText);
@@ -2994,16 +2978,16 @@ namespace ruff
                                         if (builder.CharAt(i - 1) == '\n' && builder.CharAt(i) != '\n')
                                         {
                                             number++;
-                                            num = number.ToString();
+                                            numberText = number.ToString();
 
-                                            int step = 0;
+                                            int digitCount = 0;
 
                                             if (!Char.IsDigit(builder.CharAt(i)))
                                             {
                                                 return;  // next serialisation expected
                                             }
 
-                                            // step counts the existing digits, up to 11, so
+                                            // digitCount counts the existing digits, up to 11, so
                                             // Replace removes the old number completely.
                                             for (int ii = i; ii <= i + 10; ii++)
                                             {
@@ -3011,14 +2995,14 @@ namespace ruff
                                                 {
                                                     if (Char.IsDigit(builder.CharAt(ii)))
                                                     {
-                                                        step++;
+                                                        digitCount++;
                                                     }
                                                     else
                                                     {
                                                         break;
                                                     }
                                                 }
-                                                catch (Exception yy)
+                                                catch (Exception e)
                                                 {
                                                     break;
                                                 }
@@ -3026,7 +3010,7 @@ namespace ruff
 
                                             // Construct now and apply
                                             builder = new SpannableStringBuilder(builder);
-                                            builder.Replace(i, i + step, num);
+                                            builder.Replace(i, i + digitCount, numberText);
 
                                             _sBuilder = builder;
                                             // After a deletion, the caret is restored to the edit
@@ -3034,7 +3018,7 @@ namespace ruff
                                             _selectionStart = start;
                                         }
                                     }
-                                    catch (Exception e123)
+                                    catch (Exception e)
                                     {
                                         break;
                                     }
@@ -3089,7 +3073,7 @@ namespace ruff
                         }
                     }
                 }
-                catch (Exception e123)
+                catch (Exception e)
                 {
                 }
             }
@@ -3108,14 +3092,14 @@ namespace ruff
             {
                 try
                 {
-                    Rect r = new Rect();
+                    Rect visibleFrame = new Rect();
 
-                    Activity_Main.Instance().Content()._root.GetWindowVisibleDisplayFrame(r);
+                    Activity_Main.Instance().Content()._root.GetWindowVisibleDisplayFrame(visibleFrame);
 
                     int screenHeight = Activity_Main.Instance().Content()._root.RootView.Height;
 
-                    // r.Bottom is the position above soft keypad or device button.
-                    int keypadHeight = screenHeight - r.Bottom;
+                    // visibleFrame.Bottom is the position above soft keypad or device button.
+                    int keypadHeight = screenHeight - visibleFrame.Bottom;
 
                     bool changeMade = false;
 
