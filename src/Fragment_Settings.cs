@@ -740,10 +740,10 @@ namespace ruff {
 					case int system when system == Settings._THEME_SYSTEM:
 						_tv_theme.Text = GetString(Resource.String.fragment_settings_theme_system);
 						break;
-					case 2:
+					case int dark when dark == Settings._THEME_DARK:
 						_tv_theme.Text = GetString(Resource.String.settings_theme_dark);
 						break;
-					case 3:
+					case int lessDark when lessDark == Settings._THEME_LESS_DARK:
 						_tv_theme.Text = GetString(Resource.String.settings_theme_lessDark);
 						break;
 					default:
@@ -1039,13 +1039,11 @@ namespace ruff {
 						_tv_font.PaintFlags					= PaintFlags.UnderlineText;
 					}
 					else {
-						LinearLayout container_fonts = _view.FindViewById <LinearLayout>(Resource.Id.container_fonts);
-						container_fonts.Visibility = ViewStates.Gone;
+						_view.FindViewById <LinearLayout>(Resource.Id.container_fonts).Visibility = ViewStates.Gone;
 					}
 				}
 				catch (Exception) {
-					LinearLayout container_fonts = _view.FindViewById <LinearLayout>(Resource.Id.container_fonts);
-					container_fonts.Visibility = ViewStates.Gone;
+					_view.FindViewById <LinearLayout>(Resource.Id.container_fonts).Visibility = ViewStates.Gone;
 				}
 
 				#endregion
@@ -1196,24 +1194,24 @@ namespace ruff {
 			/// Applies the unselected style. Select and Unselect are always called together across
 			/// a group, so exactly one button looks chosen.
 			/// </summary>
-			private void Unselect (Button b) {
+			private void Unselect (Button button) {
 			//################################/
 
 				try {
-					b.SetBackgroundResource(Resource.Drawable.button_rectangle_minimal);
-					b.SetTextColor(new Color (ContextCompat.GetColor (Android.App.Application.Context, Helper_Colour_Droid.GetText ("more_subtle"))));
+					button.SetBackgroundResource(Resource.Drawable.button_rectangle_minimal);
+					button.SetTextColor(new Color (ContextCompat.GetColor (Android.App.Application.Context, Helper_Colour_Droid.GetText ("more_subtle"))));
 				}
 
 				catch (Exception) {}
 
 			}
 
-			private void Select (Button b) {
+			private void Select (Button button) {
 			//################################/
 
 				try {
-					b.SetBackgroundResource(Resource.Drawable.button_rectangle_accent);
-					b.SetTextColor(Color.White);
+					button.SetBackgroundResource(Resource.Drawable.button_rectangle_accent);
+					button.SetTextColor(Color.White);
 				}
 
 				catch (Exception) {}

@@ -48,7 +48,7 @@ namespace ruff {
 				_icon_error = _view.FindViewById<AppCompatImageView>(Resource.Id.icon_error);
 				_btn_learnMore = _view.FindViewById<LinearLayout>(Resource.Id.btn_learnMore);
 
-				_btn_learnMore.Click += (a, b) => {
+				_btn_learnMore.Click += (sender, e) => {
 					Intent intent = new Intent(Activity_Main.Instance(), typeof(Activity_Upgrade));
 					Activity_Main.Instance().StartActivity(intent);
 				};

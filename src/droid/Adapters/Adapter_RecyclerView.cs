@@ -34,21 +34,21 @@ namespace ruff.droid.Adapters
             return _listener.GetItemPosition();
         }
 
-        public void SetItemPosition(int c, bool smoothScroll = false)
+        public void SetItemPosition(int position, bool smoothScroll = false)
         {
             try
             {
                 // The listener is updated before the scroll, so the position it reports is the
                 // requested one even while a smooth scroll is still running.
-                _listener.SetItemPosition(c);
+                _listener.SetItemPosition(position);
 
                 if (smoothScroll)
                 {
-                    _recyclerView.SmoothScrollToPosition(c);
+                    _recyclerView.SmoothScrollToPosition(position);
                 }
                 else
                 {
-                    _recyclerView.ScrollToPosition(c);
+                    _recyclerView.ScrollToPosition(position);
                 }
             }
             catch (Exception) { }

@@ -137,8 +137,7 @@ namespace ruff.droid.Adapters
                 // the FromHtml call below handles both stored forms the same way.
                 if (!text.StartsWith('<')) { text = Html.ToHtml(new SpannableString(text)); }
                 //set title
-                SpannableStringBuilder ssb = new SpannableStringBuilder(Html.FromHtml(text));
-                holder._title.Text = ssb.ToString();
+                holder._title.Text = new SpannableStringBuilder(Html.FromHtml(text)).ToString();
                 return view;
             }
             catch (Exception e) { return null; }
@@ -169,8 +168,8 @@ namespace ruff.droid.Adapters
                     _selectedIndex = e.Position;
                     //create popup
                     View parent_linearlayout = ((Android.Widget.LinearLayout)e.View).GetChildAt(0);
-                    View newView = ((Android.Widget.LinearLayout)parent_linearlayout).GetChildAt(1);
-                    _popup = new AndroidX.AppCompat.Widget.PopupMenu(_context, newView);
+                    View anchorView = ((Android.Widget.LinearLayout)parent_linearlayout).GetChildAt(1);
+                    _popup = new AndroidX.AppCompat.Widget.PopupMenu(_context, anchorView);
                     _popup.Inflate(Resource.Menu.mainListPopup_stashed);
                     _popup.SetOnMenuItemClickListener(new PopupMenuListener());
                     _popup.SetOnDismissListener(new PopupDismissListener());
@@ -191,8 +190,8 @@ namespace ruff.droid.Adapters
                     _selectedIndex = e.Position;
                     //create popup
                     View parent_linearlayout = ((Android.Widget.LinearLayout)e.View).GetChildAt(0);
-                    View newView = ((Android.Widget.LinearLayout)parent_linearlayout).GetChildAt(1);
-                    _popup = new AndroidX.AppCompat.Widget.PopupMenu(_context, newView);
+                    View anchorView = ((Android.Widget.LinearLayout)parent_linearlayout).GetChildAt(1);
+                    _popup = new AndroidX.AppCompat.Widget.PopupMenu(_context, anchorView);
                     _popup.Inflate(Resource.Menu.mainListPopup_stashed);
                     _popup.SetOnMenuItemClickListener(new PopupMenuListener());
                     _popup.SetOnDismissListener(new PopupDismissListener());
@@ -215,9 +214,7 @@ namespace ruff.droid.Adapters
             else { ViewModel.Instance().SetPreppingSniff(_instance._drafts[_selectedIndex].Id); }
             //displays fetched
             string current = "";
-            string original = "";
             current = ViewModel.Instance().DraftHandler().Current().Content;
-            original = current;
             if (!current.StartsWith('<')) {
                 current = Html.ToHtml(new SpannableString(current));
                 current = Helper_String.CleanUpHtml(current);
@@ -288,8 +285,8 @@ namespace ruff.droid.Adapters
                                 // DialogListener_ActionActiveText. With an empty editor the draft
                                 // is fetched at once with trash set.
                                 if (Fragment_Textarea.Instance().CharCount()>0) {
-                                    IDialogInterfaceOnClickListener dl = new DialogListener_ActionActiveText();
-                                    AlertDialog dialog = new AlertDialog.Builder(Activity_Main.Instance()).SetMessage(Resource.String.str_Question_ActiveText).SetPositiveButton(Resource.String.str_Meta, dl).SetNegativeButton(Resource.String.str_Stashed, dl).SetNeutralButton(Resource.String.str_Cancel, dl).Show();
+                                    IDialogInterfaceOnClickListener listener = new DialogListener_ActionActiveText();
+                                    AlertDialog dialog = new AlertDialog.Builder(Activity_Main.Instance()).SetMessage(Resource.String.str_Question_ActiveText).SetPositiveButton(Resource.String.str_Meta, listener).SetNegativeButton(Resource.String.str_Stashed, listener).SetNeutralButton(Resource.String.str_Cancel, listener).Show();
                                     TextView messageView = (TextView)dialog.FindViewById(Android.Resource.Id.Message);
                                     TextView positive = (TextView)dialog.FindViewById(Android.Resource.Id.Button1);
                                     TextView negative = (TextView)dialog.FindViewById(Android.Resource.Id.Button2);
@@ -327,18 +324,17 @@ namespace ruff.droid.Adapters
                         //copy to final draft
                         case Resource.Id.Copy:
                             try {
-                                Toast copiedText = Toast.MakeText(Activity_Main.Instance(), Activity_Main.Instance().GetString(Resource.String.str_StashedToClipboard), ToastLength.Short);
-                                copiedText = Helper_Layout.Position(copiedText);
-                                Convertor_Colour_Droid.UpdateToast(copiedText.View);
-                                copiedText.Show();
+                                Toast toast = Toast.MakeText(Activity_Main.Instance(), Activity_Main.Instance().GetString(Resource.String.str_StashedToClipboard), ToastLength.Short);
+                                toast = Helper_Layout.Position(toast);
+                                Convertor_Colour_Droid.UpdateToast(toast.View);
+                                toast.Show();
                                 SpannableStringBuilder ssb = new SpannableStringBuilder(Html.FromHtml(ListAdapter_StashedDrafts.Instance()._drafts[_selectedIndex].Content));
                                 Android.Content.ClipboardManager clipboardManager = (Android.Content.ClipboardManager) Activity_Main.Instance().GetSystemService(Context.ClipboardService);
                                 string clipText = ssb.ToString();
                                 string clipHtml = ListAdapter_StashedDrafts.Instance()._drafts[_selectedIndex].Content;
                                 // "meta" is the clip label. The clip carries the plain text from
                                 // FromHtml together with the stored HTML.
-                                ClipData clip = ClipData.NewHtmlText("meta", clipText, clipHtml);
-                                clipboardManager.PrimaryClip = clip;
+                                clipboardManager.PrimaryClip = ClipData.NewHtmlText("meta", clipText, clipHtml);
                                 // The toolbar may not exist yet, and the paste, redo and undo
                                 // states are refreshed only when it does.
                                 if (ViewModel_Toolbar_Droid.Toolbar() != null) { ViewModel_Toolbar_Droid.Toolbar().UpdatePasteRedoUndoAlphas(); }
@@ -397,8 +393,7 @@ namespace ruff.droid.Adapters
             {
                 try {
                     //delete this draft
-                    bool yes = (which == (int)DialogButtonType.Positive);
-                    if (yes) {
+                    if (which == (int)DialogButtonType.Positive) {
                         // The delete uses the static index, so the list must not change between
                         // opening the menu and confirming.
                         ViewModel_Droid.Instance().Db().delete(ListAdapter_StashedDrafts.Instance()._drafts[_selectedIndex]);

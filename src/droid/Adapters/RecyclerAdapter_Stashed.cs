@@ -89,13 +89,13 @@ namespace ruff.droid.Adapters {
                 // next space and then gets "...". So a 300-character draft with a space at index
                 // 185 shows 185 characters plus "...". If no space follows, the whole text is kept
                 // and no "..." is added.
-                int num_chars_justin = 180;
-                if (_drafts[recyclerView_Item._index].Content.Length < num_chars_justin)
-					num_chars_justin = _drafts[recyclerView_Item._index].Content.Length;
+                int previewLength = 180;
+                if (_drafts[recyclerView_Item._index].Content.Length < previewLength)
+					previewLength = _drafts[recyclerView_Item._index].Content.Length;
 
-                String content = _drafts[recyclerView_Item._index].Content.Substring(0, num_chars_justin);
-                if (num_chars_justin >= 180)
-                    for (int i = num_chars_justin; i < _drafts[recyclerView_Item._index].Content.Length; i++)
+                String content = _drafts[recyclerView_Item._index].Content.Substring(0, previewLength);
+                if (previewLength >= 180)
+                    for (int i = previewLength; i < _drafts[recyclerView_Item._index].Content.Length; i++)
 					{
                         if (_drafts[recyclerView_Item._index].Content[i] == ' ') {
                             content += "...";
@@ -169,11 +169,10 @@ namespace ruff.droid.Adapters {
             else ViewModel.Instance().SetPreppingSniff(RecyclerAdapter_Stashed.Instance()._drafts[_selectedIndex].Id);
 
             String content_for_parsing = ""; 
-            String content = "";
 			// Whichever path ran above, the text to show is read back from the current draft, not
 			// from _drafts. Plain text, meaning anything not starting with '<', is first wrapped
 			// as HTML so that FromHtml can parse both kinds.
-			content_for_parsing = ViewModel.Instance().DraftHandler().Current().Content; content = content_for_parsing;
+			content_for_parsing = ViewModel.Instance().DraftHandler().Current().Content;
             if (!content_for_parsing.StartsWith('<')) {
                 content_for_parsing = Android.Text.Html.ToHtml(new SpannableString(content_for_parsing));
                 content_for_parsing = Helper_String.CleanUpHtml(content_for_parsing);
@@ -230,11 +229,11 @@ namespace ruff.droid.Adapters {
                 .Show();
 
             // Label theming
-            TextView alertDialog = (TextView)dialog.FindViewById(Android.Resource.Id.Message);
+            TextView messageText = (TextView)dialog.FindViewById(Android.Resource.Id.Message);
             TextView positiveText = (TextView)dialog.FindViewById(Android.Resource.Id.Button1);
             TextView negativeText = (TextView)dialog.FindViewById(Android.Resource.Id.Button2);
             TextView neutralText = (TextView)dialog.FindViewById(Android.Resource.Id.Button3);
-            alertDialog.SetTextColor(Convertor_Colour_Droid.convert(Helper_Colour_Droid.GetText()));
+            messageText.SetTextColor(Convertor_Colour_Droid.convert(Helper_Colour_Droid.GetText()));
             positiveText.SetTextColor(Convertor_Colour_Droid.convert(Helper_Colour_Droid.GetText()));
             negativeText.SetTextColor(Convertor_Colour_Droid.convert(Helper_Colour_Droid.GetText("subtle")));
             neutralText.SetTextColor(Convertor_Colour_Droid.convert(Helper_Colour_Droid.GetText("subtle")));
@@ -242,8 +241,8 @@ namespace ruff.droid.Adapters {
             // devices keep only the colour changes.
             if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.O) {
 				Android.Graphics.Typeface tf = ResourcesCompat.GetFont(Activity_Main.Instance(), Resource.Font.googlesans_regular);
-                alertDialog.SetTypeface(tf, Android.Graphics.TypefaceStyle.Normal);
-                alertDialog.SetLineSpacing(1.0f, 1.2f);
+                messageText.SetTypeface(tf, Android.Graphics.TypefaceStyle.Normal);
+                messageText.SetLineSpacing(1.0f, 1.2f);
                 positiveText.SetTypeface(tf, Android.Graphics.TypefaceStyle.Normal);
                 negativeText.SetTypeface(tf, Android.Graphics.TypefaceStyle.Normal);
                 neutralText.SetTypeface(tf, Android.Graphics.TypefaceStyle.Normal);
@@ -300,14 +299,12 @@ namespace ruff.droid.Adapters {
 				if (!Settings_Droid.Instance().isPlusUser() && _selectedIndex + 1 == _drafts.Count)
 					Fragment_Textarea.Instance().GoToUpgradeScreen();
 				else {
-					RecyclerView_Item item = pressed;
-
 					// create the popup menu
 					Android.Views.View anchor_view = Fragment_Textarea.Instance()._recyclerView.GetChildAt(_selectedIndex);
 					// The theme wrapper applies the PopupMenu style to the menu without changing
 					// the adapter's context.
 					Context context = new Android.Views.ContextThemeWrapper(_context, Resource.Style.PopupMenu);
-					_popup = new PopupMenu(context, item._footer);
+					_popup = new PopupMenu(context, pressed._footer);
 					_popup.Inflate(Resource.Menu.popup_stashed);
 					_popup.SetOnMenuItemClickListener(new PopupMenuListener());
 					_popup.SetOnDismissListener(new PopupDismissListener());
@@ -340,9 +337,7 @@ namespace ruff.droid.Adapters {
 								intent.SetType("text/plain");
 								String html = RecyclerAdapter_Stashed.Instance()._drafts[RecyclerAdapter_Stashed._selectedIndex].Content;
 								intent.PutExtra(Intent.ExtraHtmlText, html);
-								SpannableStringBuilder clean = new SpannableStringBuilder(Android.Text.Html.FromHtml(html));
-								String plain_text = clean.ToString();
-								intent.PutExtra(Intent.ExtraText, plain_text);
+								intent.PutExtra(Intent.ExtraText, new SpannableStringBuilder(Android.Text.Html.FromHtml(html)).ToString());
 
 								Activity_Main.Instance().StartActivity(Intent.CreateChooser(intent, Activity_Main.Instance().GetString(Resource.String.intent_send_to)));
                             } catch(Exception) {}
@@ -376,11 +371,10 @@ namespace ruff.droid.Adapters {
                                 // HTML, and the original HTML, so rich targets can paste
                                 // formatting.
                                 SpannableStringBuilder clean = new SpannableStringBuilder(Android.Text.Html.FromHtml(RecyclerAdapter_Stashed.Instance()._drafts[RecyclerAdapter_Stashed._selectedIndex].Content)); // We need the HTML in the clip, rather than the plain text
-								Android.Content.ClipboardManager clipboard = (Android.Content.ClipboardManager)Activity_Main.Instance().GetSystemService("clipboard");
+								Android.Content.ClipboardManager clipboard = (Android.Content.ClipboardManager)Activity_Main.Instance().GetSystemService(Context.ClipboardService);
 								String text = clean.ToString();
 								String html = RecyclerAdapter_Stashed.Instance()._drafts[RecyclerAdapter_Stashed._selectedIndex].Content;
-								ClipData clip = ClipData.NewHtmlText("meta", text, html);
-								clipboard.PrimaryClip = clip;
+								clipboard.PrimaryClip = ClipData.NewHtmlText("meta", text, html);
 								// Refreshing the toolbar lets the paste control reflect the new
 								// clipboard contents.
 								if (ViewModel_Toolbar_Droid.Toolbar() != null) ViewModel_Toolbar_Droid.Toolbar().UpdatePasteRedoUndoAlphas();
@@ -542,6 +536,6 @@ namespace ruff.droid.Adapters {
 		}
 
 		public int GetItemPosition() => _currentItemPosition;
-		public void SetItemPosition(int c) => _currentItemPosition = c;
+		public void SetItemPosition(int position) => _currentItemPosition = position;
 	}
 }

@@ -283,7 +283,7 @@ namespace ruff.droid.Adapters
 
 				// text is not used further. The SubSequence call still throws on a bad range,
 				// which ends the method early.
-				string text = (Fragment_Textarea.Instance().Textarea().EditableText as Java.Lang.ICharSequence).SubSequence(sindex, eindex);
+				string text = Fragment_Textarea.Instance().Textarea().EditableText.SubSequence(sindex, eindex);
 
 				Java.Lang.Object[] arrayOfStyleSpanObjects = Fragment_Textarea.Instance().Textarea().EditableText.GetSpans(sindex, eindex, Java.Lang.Class.FromType(typeof(Android.Text.Style.StyleSpan)));
 				Java.Lang.Object[] arrayOfStrikethroughSpanObjects = Fragment_Textarea.Instance().Textarea().EditableText.GetSpans(sindex, eindex, Java.Lang.Class.FromType(typeof(Android.Text.Style.StrikethroughSpan)));
@@ -334,8 +334,6 @@ namespace ruff.droid.Adapters
 			try
 			{
 				await System.Threading.Tasks.Task.Delay(50);
-
-				bool hasSelection = Fragment_Textarea.Instance().Textarea().HasSelection;
 
 				if(Fragment_Textarea.Instance().Textarea().HasSelection)
 				{     

@@ -28,11 +28,11 @@ namespace ruff.droid.Adapters
 
         private class OnKeyListener : Java.Lang.Object, Android.Views.View.IOnKeyListener
         {
-            RecyclerView_Toolbar_Search _view;
+            RecyclerView_Toolbar_Search _searchRow;
 
-            public OnKeyListener(RecyclerView_Toolbar_Search view)
+            public OnKeyListener(RecyclerView_Toolbar_Search searchRow)
             {
-                _view = view;
+                _searchRow = searchRow;
             }
 
             /// <summary>
@@ -47,21 +47,21 @@ namespace ruff.droid.Adapters
                     // to is visible there.
                     Fragment_Textarea.Instance().Textarea().RequestFocus();
 
-                    _view._viewModel.find(_view._search.Text);
+                    _searchRow._viewModel.find(_searchRow._search.Text);
 
-                    _view._count.Text = _view._viewModel.matchOn().ToString() + " / " + _view._viewModel.numMatches().ToString();
+                    _searchRow._count.Text = _searchRow._viewModel.matchOn().ToString() + " / " + _searchRow._viewModel.numMatches().ToString();
                     
                     // Prev/next are shown only for two or more matches. A single match or no match
                     // leaves just the count.
-                    if(_view._viewModel.numMatches() > 1)
+                    if(_searchRow._viewModel.numMatches() > 1)
                     {
-                        _view._prev.Visibility = ViewStates.Visible;
-                        _view._next.Visibility = ViewStates.Visible;
+                        _searchRow._prev.Visibility = ViewStates.Visible;
+                        _searchRow._next.Visibility = ViewStates.Visible;
                     }   
                     else
                     {
-                        _view._prev.Visibility = ViewStates.Invisible;
-                        _view._next.Visibility = ViewStates.Invisible;
+                        _searchRow._prev.Visibility = ViewStates.Invisible;
+                        _searchRow._next.Visibility = ViewStates.Invisible;
                     }
 
                     return true;
