@@ -30,8 +30,7 @@ namespace ruff.Classes
 	    protected static SQLiteConnection _dbConnection {
 		    get {
 			    const string sqliteFilename = "drafts.sqlite";
-			    string dir = "";
-			    dir = Environment.GetFolderPath (Environment.SpecialFolder.Personal);
+			    string dir = Environment.GetFolderPath (Environment.SpecialFolder.Personal);
 			    string dbPath = System.IO.Path.Combine (dir, sqliteFilename);
 			    return new SQLiteConnection (dbPath);
 		    }
@@ -75,34 +74,28 @@ namespace ruff.Classes
 	    public Draft select ()
 	    {
 		    using SQLiteConnection _db = _dbConnection;
-		    TableQuery<Draft> Drafts = _db.Table<Draft> ();
 		    // First() throws when every draft is stashed or the table is empty.
-		    return (from b in Drafts where b.Stashed == false orderby b.Date descending select b).Select(draft => draft).First ();
+		    return (from b in _db.Table<Draft> () where b.Stashed == false orderby b.Date descending select b).Select(draft => draft).First ();
 	    }
 	    
-	    public Draft select (int index)
+	    public Draft select (int id)
 	    {
 		    using SQLiteConnection _db = _dbConnection;
-		    TableQuery<Draft> Drafts = _db.Table<Draft> ();
 		    // Single() throws when no draft, or more than one, has this id.
-		    return Drafts.Where(b => b.Id == index).Select(draft => draft).Single();
+		    return _db.Table<Draft> ().Where(b => b.Id == id).Select(draft => draft).Single();
 	    }
 	    
 	    public List<Draft> selectAll ()
 	    {
 		    using SQLiteConnection _db = _dbConnection;
-		    TableQuery<Draft> Drafts = _db.Table<Draft> ();
-		    List<Draft> _Drafts = (from a in Drafts orderby a.Date descending select a).Select(draft => draft).ToList ();
-		    
-		    return _Drafts;
+		    return (from a in _db.Table<Draft> () orderby a.Date descending select a).Select(draft => draft).ToList ();
 	    }
 	    
 	    public List<Draft> selectStashed ()
 	    {
 			try {
 				using SQLiteConnection _db = _dbConnection;
-				TableQuery<Draft> Drafts = _db.Table<Draft> ();
-				List<Draft> _Drafts = (from a in Drafts where a.Stashed == true
+				List<Draft> _Drafts = (from a in _db.Table<Draft> () where a.Stashed == true
 							orderby a.Date descending select a).Select(draft => draft).ToList ();
 					    
 				_stashedCount = _Drafts.Count;
@@ -123,10 +116,10 @@ namespace ruff.Classes
 						
 					    var now = DateTime.Now.Date;
 					    var diff = now.Subtract (_draft.Date.Date);
-					    double days = diff.Days;
+					    int days = diff.Days;
 					    
 					    if (days <= 7) {
-						    switch (Convert.ToInt32 (days)) {
+						    switch (days) {
 							    case 0:
 								    _draft._date = "Today";
 								break;

@@ -25,8 +25,7 @@ namespace ruff.Classes
 	    public string exportPlainText () {
 	    	try {
 				using SQLiteConnection _db = _dbConnection;
-				TableQuery<Draft> Drafts = _db.Table<Draft> ();
-				List<Draft> _Drafts = (from a in Drafts orderby a.Date descending select a).ToList ();
+				List<Draft> _Drafts = (from a in _db.Table<Draft> () orderby a.Date descending select a).ToList ();
 	    		string text = "";
 				
 				int i = 1;
@@ -76,11 +75,11 @@ namespace ruff.Classes
 					// draft, leaves viewing mode and reloads the working draft instead of stashing
 					// it.
 					if (shared.IsSniffing ()) {
-						Draft _current = shared.Sniffing ();
+						Draft sniffed = shared.Sniffing ();
 						
-						_current.Content = Html.ToHtml (new SpannableString(fragment.Textarea ().EditableText));
+						sniffed.Content = Html.ToHtml (new SpannableString(fragment.Textarea ().EditableText));
 						
-						_db.Update (_current);
+						_db.Update (sniffed);
 						
 						local.UnsetSniffing ();
 						
@@ -88,17 +87,15 @@ namespace ruff.Classes
 						// draft before it is read.
 						await Task.Delay (100);
 					
-						var __current = shared.Draft ();
-						
-						String c = __current.Content;
+						String content = shared.Draft ().Content;
 						
 						// Plain content is wrapped as HTML first so the HTML parse below keeps its
 						// line breaks.
-						if (!c.StartsWith ('<')) {
-							c = Html.ToHtml (new SpannableString(c));
+						if (!content.StartsWith ('<')) {
+							content = Html.ToHtml (new SpannableString(content));
 						}
 						
-						var c_ = new SpannableStringBuilder (Html.FromHtml (c));
+						var formatted = new SpannableStringBuilder (Html.FromHtml (content));
 						
 						// Moving the fetch time forward keeps update() from saving the text while
 						// it is being replaced.
@@ -106,7 +103,7 @@ namespace ruff.Classes
 						
 						activity.Content ().Textarea ().Text = "";
 						
-						activity.Content ().Textarea ().EditableText.Append (c_);
+						activity.Content ().Textarea ().EditableText.Append (formatted);
 						
 						local.reloadDb ();
 						
@@ -140,7 +137,7 @@ namespace ruff.Classes
 			}
 	    }
 	    
-	    public void stashThenFetch (int index) {
+	    public void stashThenFetch (int id) {
 	    	using (_db = _dbConnection) {
 				Draft Current = ruff.shared.ViewModels.ViewModel.Instance ().Draft ();
 				
@@ -152,7 +149,7 @@ namespace ruff.Classes
 
 				// Single() throws if no draft has this id, after the current draft has already
 				// been saved as stashed.
-				Draft selected = (from draft in _db.Table<Draft>() where draft.Id == index select draft).Single();
+				Draft selected = (from draft in _db.Table<Draft>() where draft.Id == id select draft).Single();
 				
 				selected.Stashed = false;
 				
@@ -162,7 +159,7 @@ namespace ruff.Classes
 			}
 	    }
 	    
-	    public void trashThenFetch (int index) {
+	    public void trashThenFetch (int id) {
 	    	using (_db = _dbConnection) {
 				Draft Current = ruff.shared.ViewModels.ViewModel.Instance ().Draft ();
 				
@@ -170,7 +167,7 @@ namespace ruff.Classes
 				// text is lost.
 				_db.Delete (Current);
 
-				Draft selected = (from draft in _db.Table<Draft>() where draft.Id == index select draft).Single();
+				Draft selected = (from draft in _db.Table<Draft>() where draft.Id == id select draft).Single();
 				
 				selected.Stashed = false;
 				
@@ -196,9 +193,7 @@ namespace ruff.Classes
 		         	using (_db = _dbConnection) {
 						Draft Current = ViewModel.Instance ().DraftHandler().Current ();
 		
-						string content = Html.ToHtml (new SpannableString(Fragment_Textarea.Instance ().Textarea ().EditableText));
-						
-						Current.Content = content;
+						Current.Content = Html.ToHtml (new SpannableString(Fragment_Textarea.Instance ().Textarea ().EditableText));
 								
 						_db.Update (Current);
 					}
@@ -210,8 +205,7 @@ namespace ruff.Classes
         public List<Draft> selectStashed () {
         	try {
 				using SQLiteConnection _db = _dbConnection;
-				TableQuery<Draft> Drafts = _db.Table<Draft> ();
-				List<Draft> _Drafts = (from a in Drafts where a.Stashed == true orderby a.Date descending select a).ToList ();
+				List<Draft> _Drafts = (from a in _db.Table<Draft> () where a.Stashed == true orderby a.Date descending select a).ToList ();
 				
 				_stashedCount = _Drafts.Count;
 				
@@ -231,12 +225,12 @@ namespace ruff.Classes
 						
 					    var now = DateTime.Now.Date;
 					    var diff = now.Subtract (_draft.Date.Date);
-					    double days = diff.Days;
+					    int days = diff.Days;
 					    
 					    // Days are counted between calendar dates, not elapsed hours, so 23:59
 					    // yesterday is "Yesterday" at 00:01 today.
 					    if (days <= 7) {
-						    switch (Convert.ToInt32 (days)) {
+						    switch (days) {
 							    case 0:
 								    _draft._date = "Today";
 								break;

@@ -32,12 +32,10 @@ namespace ruff.ViewModels
                 IFolder folder = PCLStorage.FileSystem.Current.LocalStorage;
                 // OpenIfExists keeps an existing file, but the write below replaces its contents
                 // with the current textarea text.
-                IFile file = await folder.CreateFileAsync("ruff.txt", CreationCollisionOption.OpenIfExists);
-
-                _file = file;
+                _file = await folder.CreateFileAsync("ruff.txt", CreationCollisionOption.OpenIfExists);
 
                 //init file
-                await _file.WriteAllTextAsync(((Fragment_Textarea.Instance().Textarea())).Text);
+                await _file.WriteAllTextAsync(Fragment_Textarea.Instance().Textarea().Text);
 
                 return true;
             }
@@ -52,10 +50,9 @@ namespace ruff.ViewModels
             try
             {
                 IFolder folder = PCLStorage.FileSystem.Current.LocalStorage;
-                IFile file = await folder.CreateFileAsync("ruff.backup.txt", CreationCollisionOption.OpenIfExists);
 
                 // The backup is kept in _backup, so later Update calls still write to ruff.txt.
-                _backup = file;
+                _backup = await folder.CreateFileAsync("ruff.backup.txt", CreationCollisionOption.OpenIfExists);
 
                 //init file
                 await _backup.WriteAllTextAsync(ViewModel_Droid.Instance().Db().exportPlainText());
@@ -73,8 +70,7 @@ namespace ruff.ViewModels
             try
             {
                 IFolder folder = PCLStorage.FileSystem.Current.LocalStorage;
-                IFile file = await folder.CreateFileAsync("ruff.txt", CreationCollisionOption.OpenIfExists);
-                _file = file;
+                _file = await folder.CreateFileAsync("ruff.txt", CreationCollisionOption.OpenIfExists);
 
                 _content = await _file.ReadAllTextAsync();
                 _content = ruff.shared.Classes.Helper_String.RemoveTrailingSpaces(_content);
@@ -136,8 +132,7 @@ namespace ruff.ViewModels
                     // writes to it.
                     if (_backup == null)
                     {
-                        IFile backup = await PCLStorage.FileSystem.Current.LocalStorage.CreateFileAsync("ruff.backup.txt", CreationCollisionOption.OpenIfExists);
-                        _backup = backup;
+                        _backup = await PCLStorage.FileSystem.Current.LocalStorage.CreateFileAsync("ruff.backup.txt", CreationCollisionOption.OpenIfExists);
                     }
                 }
 

@@ -61,10 +61,10 @@ namespace ruff.Widgets
             {
                 // Bottom detection measures against the last child; with no children GetChildAt
                 // returns null and the next line throws.
-                View view = (View)GetChildAt(ChildCount - 1);
+                View lastChild = GetChildAt(ChildCount - 1);
                 // diff is how far the child's bottom lies beyond the visible bottom edge, e.g.
                 // child bottom 1500, height 800, ScrollY 700 gives 0.
-                int diff = (view.Bottom - (Height + ScrollY));
+                int diff = (lastChild.Bottom - (Height + ScrollY));
                 
                 // A 20-pixel overshoot still counts as the bottom, e.g. diff -15 sets _isBottom,
                 // while diff 5 (5px left to scroll) does not.

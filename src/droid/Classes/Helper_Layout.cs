@@ -13,7 +13,7 @@ namespace ruff.droid.Classes
     {
         // static void
 
-        public static void SetTheme(Android.App.Activity a)
+        public static void SetTheme(Android.App.Activity activity)
         {
             try
             {
@@ -22,16 +22,16 @@ namespace ruff.droid.Classes
                 switch(ruff.shared.Models.Settings.Instance().ThemeActual())
                 {
                     case "less_dark":
-                        a.SetTheme(Resource.Style.less_dark);
+                        activity.SetTheme(Resource.Style.less_dark);
                         break;
                     case "dark":
-                        a.SetTheme(Resource.Style.dark);
+                        activity.SetTheme(Resource.Style.dark);
                         break;
                     case "less_light":
-                        a.SetTheme(Resource.Style.less_light);
+                        activity.SetTheme(Resource.Style.less_light);
                         break;
                     default:
-                        a.SetTheme(Resource.Style.less_light);
+                        activity.SetTheme(Resource.Style.less_light);
                         break;
                 }
             }
@@ -39,7 +39,7 @@ namespace ruff.droid.Classes
             {
                 // If reading the settings throws, the activity still gets a theme before its
                 // layout is inflated.
-                a.SetTheme(Resource.Style.less_light);
+                activity.SetTheme(Resource.Style.less_light);
                 Android.Util.Log.Error("ruff.Helper_Layout", "Exception! " + ex.ToString());
             }
         }
@@ -56,15 +56,15 @@ namespace ruff.droid.Classes
 
                 for(int i = 0; i < popup.Menu.Size(); i++)
                 {
-                    Android.Graphics.Typeface type = null;
+                    Android.Graphics.Typeface typeface = null;
                     // The font is looked up again on every pass of the loop. It is the same for
                     // every item.
-                    type = ResourcesCompat.GetFont(Activity_Main.Instance(), Resource.Drawable.font_parse_grotesk_mono);
+                    typeface = ResourcesCompat.GetFont(Activity_Main.Instance(), Resource.Drawable.font_parse_grotesk_mono);
 
                     Android.Text.SpannableString spannableString = new Android.Text.SpannableString(popup.Menu.GetItem(i).TitleFormatted);
                     // Wrapping TitleFormatted keeps any spans the title already had, and this span
                     // covers the whole title.
-                    spannableString.SetSpan(new ruff.Droid.Classes.CustomTypefaceSpan(type), 0, spannableString.Length(), Android.Text.SpanTypes.ExclusiveExclusive);
+                    spannableString.SetSpan(new ruff.Droid.Classes.CustomTypefaceSpan(typeface), 0, spannableString.Length(), Android.Text.SpanTypes.ExclusiveExclusive);
                     popup.Menu.GetItem(i).SetTitle(spannableString);
                 }
             }
@@ -88,20 +88,20 @@ namespace ruff.droid.Classes
                 for (int i = 0; i < popup.Menu.Size(); i++)
                 {
                     Android.Text.SpannableString spannableString = new Android.Text.SpannableString(popup.Menu.GetItem(i).TitleFormatted);
-                    Android.Graphics.Typeface type = null;
+                    Android.Graphics.Typeface typeface = null;
                     if (spannableString.ToString().ToLower() == "consolas")
                     {
-                        type = ResourcesCompat.GetFont(Activity_Main.Instance(), Resource.Drawable.font_consolas);
+                        typeface = ResourcesCompat.GetFont(Activity_Main.Instance(), Resource.Drawable.font_consolas);
                     }
                     else if (spannableString.ToString().ToLower() == "parse grotesk mono")
                     {
-                        type = ResourcesCompat.GetFont(Activity_Main.Instance(), Resource.Drawable.font_parse_grotesk_mono);
+                        typeface = ResourcesCompat.GetFont(Activity_Main.Instance(), Resource.Drawable.font_parse_grotesk_mono);
                     }
                     else
                     {
-                        type = Android.Graphics.Typeface.Create("sans-serif", Android.Graphics.TypefaceStyle.Normal);
+                        typeface = Android.Graphics.Typeface.Create("sans-serif", Android.Graphics.TypefaceStyle.Normal);
                     }
-                    spannableString.SetSpan(new ruff.Droid.Classes.CustomTypefaceSpan(type), 0, spannableString.Length(), Android.Text.SpanTypes.ExclusiveExclusive);
+                    spannableString.SetSpan(new ruff.Droid.Classes.CustomTypefaceSpan(typeface), 0, spannableString.Length(), Android.Text.SpanTypes.ExclusiveExclusive);
                     popup.Menu.GetItem(i).SetTitle(spannableString);
                 }
             }
@@ -123,15 +123,13 @@ namespace ruff.droid.Classes
 
                 for (int i = 0; i < popup.Menu.Size(); i++)
                 {
-                    Android.Graphics.Typeface type = null;
-                    type = ResourcesCompat.GetFont(Activity_Main.Instance(), Resource.Drawable.font_parse_grotesk_mono);
+                    Android.Graphics.Typeface typeface = ResourcesCompat.GetFont(Activity_Main.Instance(), Resource.Drawable.font_parse_grotesk_mono);
 
                     Android.Text.SpannableString spannableString = new Android.Text.SpannableString(popup.Menu.GetItem(i).TitleFormatted);
-                    spannableString.SetSpan(new ruff.Droid.Classes.CustomTypefaceSpan(type), 0, spannableString.Length(), Android.Text.SpanTypes.ExclusiveExclusive);
+                    spannableString.SetSpan(new ruff.Droid.Classes.CustomTypefaceSpan(typeface), 0, spannableString.Length(), Android.Text.SpanTypes.ExclusiveExclusive);
                     if (i == 0)
                     {
-                        Android.Text.Style.StyleSpan boldSpan = new Android.Text.Style.StyleSpan(Android.Graphics.TypefaceStyle.Bold);
-                        spannableString.SetSpan(boldSpan, 0, spannableString.Length(), Android.Text.SpanTypes.InclusiveInclusive);
+                        spannableString.SetSpan(new Android.Text.Style.StyleSpan(Android.Graphics.TypefaceStyle.Bold), 0, spannableString.Length(), Android.Text.SpanTypes.InclusiveInclusive);
                     }
                     if (i == 3)
                     {
@@ -139,8 +137,7 @@ namespace ruff.droid.Classes
                     }
                     if (i == 7)
                     {
-                        Android.Text.Style.StrikethroughSpan strikethroughSpan = new Android.Text.Style.StrikethroughSpan();
-                        spannableString.SetSpan(strikethroughSpan, 0, spannableString.Length(), Android.Text.SpanTypes.InclusiveInclusive);
+                        spannableString.SetSpan(new Android.Text.Style.StrikethroughSpan(), 0, spannableString.Length(), Android.Text.SpanTypes.InclusiveInclusive);
                         spannableString.SetSpan(new Android.Text.Style.ForegroundColorSpan(Android.Graphics.Color.DarkRed), 0, spannableString.Length(), Android.Text.SpanTypes.ExclusiveExclusive);
                     }
                     popup.Menu.GetItem(i).SetTitle(spannableString);
@@ -174,9 +171,7 @@ namespace ruff.droid.Classes
         {
             try
             {
-                Android.Util.DisplayMetrics metrics = Activity_Main.Instance().Resources.DisplayMetrics;
-
-                return metrics.Density;
+                return Activity_Main.Instance().Resources.DisplayMetrics.Density;
             }
             catch (Exception) { }
             return 0f;
@@ -186,9 +181,7 @@ namespace ruff.droid.Classes
         {
             try
             {
-                Android.Util.DisplayMetrics metrics = Activity_Main.Instance().Resources.DisplayMetrics;
-
-                return metrics.Xdpi;
+                return Activity_Main.Instance().Resources.DisplayMetrics.Xdpi;
             }
             catch (Exception) { }
             return 0f;

@@ -25,14 +25,13 @@ namespace ruff.droid.Classes
             textarea.SetSelection(pos + insertStr.Length);
         }
 
-        public static void InsertToCurrentPosition(Android.Widget.EditText textarea, string insertStr, string insertSpan)
+        public static void InsertToCurrentPosition(Android.Widget.EditText textarea, string insertStr, string insertHtml)
         {
             int pos = textarea.SelectionStart;
 
-            SpannableStringBuilder sp = new SpannableStringBuilder(Android.Text.Html.FromHtml(insertSpan));
             // The HTML is inserted into the editable as a spanned text, so it keeps its styling.
             // insertStr is not used here.
-            textarea.EditableText.Insert(textarea.SelectionStart, sp);
+            textarea.EditableText.Insert(textarea.SelectionStart, new SpannableStringBuilder(Android.Text.Html.FromHtml(insertHtml)));
             textarea.SetSelection(textarea.SelectionStart);
 
         }
@@ -79,8 +78,7 @@ namespace ruff.droid.Classes
             // pieces are taken off. For example, "ab cd" gives 5 - 0 - 1 = 4.
             if (GetLanguage() == "zh")
             {
-                string s1 = content.Replace("\n", " ");
-                string[] words = s1.Split(" ");
+                string[] words = content.Replace("\n", " ").Split(" ");
 
                 int num = content.Length;
                 for (int i = 0; i < words.Length; i++)
@@ -102,8 +100,7 @@ namespace ruff.droid.Classes
             }
             else
             {
-                string s1 = content.Replace("\n", " ");
-                string[] words = s1.Split(" ");
+                string[] words = content.Replace("\n", " ").Split(" ");
 
                 int num = words.Length;
                 for (int i = 0; i < words.Length; i++)

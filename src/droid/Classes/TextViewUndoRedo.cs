@@ -84,7 +84,6 @@ namespace ruff.droid.Classes
                     return;
                 }
 
-                int selectStart = mTextView.SelectionStart;
                 IEditable text = mTextView.EditableText;
                 int start = edit.mmStart;
                 // After an undo, the caret goes to the start of the edit.
@@ -141,7 +140,6 @@ namespace ruff.droid.Classes
                     return;
                 }
 
-                int selectStart = mTextView.SelectionStart;
                 IEditable text = mTextView.EditableText;
                 int start = edit.mmStart;
 
@@ -386,8 +384,6 @@ namespace ruff.droid.Classes
                         // A change that arrives within 1 s of _lastFetch uses the old text held
                         // back by OnTextChanged, so the deletion and the text that replaces it
                         // form one edit.
-                        DateTime lastFetch = Fragment_Textarea.TextWatcher._lastFetch;
-
                         // fast clearing of textarea — used to compensate for the lagging during paste and SpellChecker AI
                         if ((DateTime.Now.Subtract(Fragment_Textarea.TextWatcher._lastFetch)).TotalMilliseconds <= 1000 && mBeforeChangeOverride != null)
                         {
@@ -429,28 +425,28 @@ namespace ruff.droid.Classes
 
                     // The time is taken once so that all the checks below compare against the same
                     // moment.
-                    DateTime div = DateTime.Now; // serves to catch up current timestamp for checks below
+                    DateTime now = DateTime.Now; // serves to catch up current timestamp for checks below
 
                     string strAfterChange = mAfterChange.ToString();
 
                     // skip catching things like double enters to exiting end markup tag if the `\n` key was pressed with 5 sec
                     if (mPrevBeforeChange != null && mPrevBeforeChange.ToString() == mBeforeChange.ToString() && strAfterChange == "\n")
                     {
-                        if ((div.Subtract(Fragment_Textarea.TextWatcher._lastAutoMagic)).TotalMilliseconds <= 5000)
+                        if ((now.Subtract(Fragment_Textarea.TextWatcher._lastAutoMagic)).TotalMilliseconds <= 5000)
                         {
                             return;
                         }
                     }
 
                     // skip catching changes after style change
-                    if ((div.Subtract(Fragment_Textarea.TextWatcher._lastStyleChange)).TotalMilliseconds <= 1000)
+                    if ((now.Subtract(Fragment_Textarea.TextWatcher._lastStyleChange)).TotalMilliseconds <= 1000)
                     {
                         return;
                     }
 
                     // SpellChecker changes the text in the text editor almost with a few seconds of delay
                     // so it is necessary to track that situation and store old text too
-                    if ((div.Subtract(Fragment_Textarea.TextWatcher._lastFetch)).TotalMilliseconds <= 1000 && strAfterChange.Length == 0)
+                    if ((now.Subtract(Fragment_Textarea.TextWatcher._lastFetch)).TotalMilliseconds <= 1000 && strAfterChange.Length == 0)
                     {
                         // An empty insertion within 1 s of a fetch is not recorded. Its old text
                         // is kept for the next BeforeTextChanged.

@@ -475,14 +475,14 @@ namespace ruff.droid.Models
 		}
 
 		/// <summary>Set Typography</summary>
-		public void SetTypography(string type = "")
+		public void SetTypography(string typography = "")
 		{
 			try
 			{
-				if (type != "")
+				if (typography != "")
 				{
-					Xamarin.Essentials.Preferences.Set("typography", type);
-					_typography = type;
+					Xamarin.Essentials.Preferences.Set("typography", typography);
+					_typography = typography;
 				}
 				else
 				{

@@ -91,10 +91,9 @@ namespace ralvetor.Droid
                 var remoteViews = new RemoteViews(context.PackageName, widgetLayoutId);
 
                 //RemoteViews Service needed to provide adapter for the ListView
-                string packageName = context.PackageName;
                 Intent svcIntent = new Intent(context, typeof(WidgetService));
 
-                svcIntent.SetPackage(packageName);
+                svcIntent.SetPackage(context.PackageName);
                 svcIntent.PutExtra("appWidgetId", appWidgetId);
 
                 //this intent is needed for remoteviews
@@ -133,9 +132,9 @@ namespace ralvetor.Droid
                 // activity task to start into.
                 if (intent.Action == "expand")
                 {
-                    Intent intent1 = new Intent(context, typeof(ruff.Activity_Main));
-                    intent1.SetFlags(ActivityFlags.NewTask);
-                    context.StartActivity(intent1);
+                    Intent mainActivityIntent = new Intent(context, typeof(ruff.Activity_Main));
+                    mainActivityIntent.SetFlags(ActivityFlags.NewTask);
+                    context.StartActivity(mainActivityIntent);
                 }
             }
             catch (Exception ex)
@@ -179,17 +178,17 @@ namespace ralvetor.Droid
                     
                 }
 
-                // Despite its name this holds the foreground (text) colour setting; "system" is
+                // This holds the foreground (text) colour setting; "system" is
                 // resolved to a concrete value first. Only "black" gives black text, and any other
                 // value gives white.
-                string backgroundColour = ruff.droid.Models.Settings_Droid.Instance().WidgetForeground();
-                if (backgroundColour == "system")
+                string foregroundColour = ruff.droid.Models.Settings_Droid.Instance().WidgetForeground();
+                if (foregroundColour == "system")
                 {
-                    backgroundColour = Helper_Colour_Droid.GetSystemText();
+                    foregroundColour = Helper_Colour_Droid.GetSystemText();
                 }
                 try
                 {
-                    if (backgroundColour == "black")
+                    if (foregroundColour == "black")
                     {
                         widgetView.SetTextColor(Resource.Id.widget_title_text, Android.Graphics.Color.Black);
                     }
@@ -212,7 +211,7 @@ namespace ralvetor.Droid
                     {
                         widgetView.SetInt(Resource.Id.widget_content_container, "setBackgroundResource", Resource.Drawable.widget_outline);
                     }
-                    else if (backgroundColour == "black")
+                    else if (foregroundColour == "black")
                     {
                         if (ruff.droid.Models.Settings_Droid.Instance().isWidgetTranslucent())
                         {
@@ -392,12 +391,12 @@ namespace ralvetor.Droid
 
                     try
                     {
-                        string backgroundColour = ruff.droid.Models.Settings_Droid.Instance().WidgetForeground();
-                        if (backgroundColour == "system")
+                        string foregroundColour = ruff.droid.Models.Settings_Droid.Instance().WidgetForeground();
+                        if (foregroundColour == "system")
                         {
-                            backgroundColour = Helper_Colour_Droid.GetSystemText();
+                            foregroundColour = Helper_Colour_Droid.GetSystemText();
                         }
-                        if (backgroundColour == "black")
+                        if (foregroundColour == "black")
                         {
                             remoteView.SetTextColor(Resource.Id.textViewContent, Android.Graphics.Color.Black);
                         }

@@ -109,13 +109,13 @@ namespace ruff.shared.ViewModels
         /// <summary>
         /// Preparing a preview also starts sniffing, so the record is loaded here too.
         /// </summary>
-        public void SetPreppingSniff(int record)
+        public void SetPreppingSniff(int draftId)
         {
             if (!_preppingSniff)
             {
                 _preppingSniff = true;
             }
-            SetSniffing(record);
+            SetSniffing(draftId);
         }
 
         public void UnsetPreppingSniff()
@@ -126,7 +126,7 @@ namespace ruff.shared.ViewModels
             }
         }
 
-        public void SetSniffing(int record)
+        public void SetSniffing(int draftId)
         {
             if (!_isSniffing)
             {
@@ -134,7 +134,7 @@ namespace ruff.shared.ViewModels
             }
             // The record is selected again even if already sniffing, replacing the previous
             // preview.
-            _sniffing = Db().select(record);
+            _sniffing = Db().select(draftId);
         }
 
         /// <summary>
