@@ -1,4 +1,4 @@
-// The editor jobs J1–J9 and J17, each run as a user does from the host.
+// The editor jobs, each run as a user does from the host.
 using System.IO;
 using System.Linq;
 using Android.Widget;
@@ -21,7 +21,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J1_Launch()
+        public void Launch()
         {
             string onboarding = OnMain(() => ruff.Activity_Main.Instance().GetString(ruff.Droid.Resource.String.onboarding));
             Assert.Equal(onboarding + " ", Text());
@@ -42,7 +42,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J2_Write()
+        public void Write()
         {
             Clear();
             Do("type Hello world", "keyboard down");
@@ -59,7 +59,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J3_Format()
+        public void Format()
         {
             Clear();
             Do("type Hello world", "select 0 5", "tap adapter_toolbar_bold");
@@ -85,7 +85,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J4_Lists()
+        public void Lists()
         {
             Clear();
             Do("tap adapter_toolbar_listNumbered", "type one\\ntwo\\n");
@@ -104,7 +104,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J5_UndoRedo()
+        public void UndoRedo()
         {
             Clear();
             Do("type Hi", "tap adapter_toolbar_undo");
@@ -118,7 +118,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J6_Clipboard()
+        public void Clipboard()
         {
             Clear();
             Do("type Hi");
@@ -143,7 +143,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J7_Find()
+        public void Find()
         {
             Clear();
             Do("type one two one", "tap adapter_toolbar_search", "focus adapter_toolbar_search", "type one", "key enter");
@@ -162,7 +162,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J8_CaretStrip()
+        public void CaretStrip()
         {
             Clear();
             Do("type One two. Three four!\\n\\nFive six? Seven");
@@ -187,7 +187,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J9_Keyboard()
+        public void Keyboard()
         {
             Do("keyboard up");
             Assert.NotNull(Line("char_strip_typing"));
@@ -216,7 +216,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J17_Overlay()
+        public void Overlay()
         {
             Do("panel expanded");
             Assert.NotNull(Line("stashed_header"));

@@ -1,4 +1,4 @@
-// The stash, settings, store, export and widget jobs J10–J16, each run as a user does from the host.
+// The stash, settings, store, export and widget jobs, each run as a user does from the host.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -37,7 +37,7 @@ namespace Tests
     public class StashJobs : StashTest
     {
         [Fact]
-        public void J10_Stash()
+        public void StashDraft()
         {
             Write("Hello world");
             Stash();
@@ -65,7 +65,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J11_StashedList()
+        public void StashedList()
         {
             Write("Hello world");
             Stash();
@@ -105,7 +105,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J12_StashFull()
+        public void StashFull()
         {
             Relaunch(Enumerable.Range(1, 10).Select(i => ($"<p dir=\"ltr\">Draft {i}</p>\n", DateTime.Now.AddMinutes(-i))).ToArray());
             Do("page 2");
@@ -127,7 +127,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J13_Upgrade()
+        public void Upgrade()
         {
             Do("tap activity_main_fab", "tap activity_main_fab_upgrade");
             Assert.Equal("activity_upgrade_product TextView \"og_ruff_plus – $0.99\"", Line("activity_upgrade_product"));
@@ -141,7 +141,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J14_Settings()
+        public void ChangeSettings()
         {
             Do("page 0");
             Assert.Equal("settings_theme TextView \"System\"", Line("settings_theme"));
@@ -186,7 +186,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J15_Export()
+        public void Export()
         {
             Write("Hello world");
             Stash();
@@ -202,7 +202,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J16_Widget()
+        public void Widget()
         {
             Write("Hello world");
             var widget = string.Join("\n", Device.UpdateWidgets());
