@@ -76,7 +76,6 @@ namespace ruff.droid.Adapters {
                 // A recycled holder is bound again for its new position. Its handlers are taken off
                 // before they are added, so each is attached once.
                 RecyclerView_Item recyclerView_Item = holder as RecyclerView_Item;
-                recyclerView_Item._loaded = true;
                 recyclerView_Item._index = position;
 
                 recyclerView_Item._view.Click -= Item_Click;
@@ -468,10 +467,8 @@ namespace ruff.droid.Adapters {
 			public TextView _date { get; set; }
 			public RelativeLayout _footer { get; set; }
 			public int _index { get; set; }
-			public bool _loaded { get; set; }
 
 			public RecyclerView_Item(View view) : base(view) {
-                _loaded = false;
                 _view = view;
                 _date = view.FindViewById<TextView>(Resource.Id.item_date);
                 _footer = view.FindViewById<RelativeLayout>(Resource.Id.item_footer);
